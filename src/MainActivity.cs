@@ -4,22 +4,16 @@ using Android.OS;
 using Android.Views;
 using Android.Widget;
 using Android.Support.Design.Widget;
-using BusArrivals.GestureHolders;
 using Android.Support.V4.App;
 using Android.Support.V4.View;
 using Android.Graphics;
 using Android.Support.V7.Widget;
 using Android.Support.V7.Widget.Helper;
 using Android.Util;
-using BusArrivals.Models;
-using BusArrivals.Services;
 using BusArrivals.Adapters;
 using System.Threading.Tasks;
-using BusArrivals.Helpers;
-using GMaterialDrawerLayoutNavigationView.Views;
 using AlertDialog = Android.App.AlertDialog;
 using BusArrivals.Activities;
-using BusArrivals.Fragments;
 using Java.Interop;
 
 namespace BusArrivals
@@ -35,7 +29,9 @@ namespace BusArrivals
 			// The handler is attached to a static event, so it applies to tasks started anywhere
 			// in the process.
 			TaskScheduler.UnobservedTaskException += TaskScheduler_UnobservedTaskException;
+			AppDomain.CurrentDomain.UnhandledException += CurrentDomain_UnhandledException;
 			base.OnCreate ( savedInstanceState );
+			Components.AppRater.AppLaunched ( this );
 		}
 
 		void TaskScheduler_UnobservedTaskException ( object sender, UnobservedTaskExceptionEventArgs e )

@@ -14,7 +14,6 @@ using Android.Support.V7.App;
 using Android.Graphics.Drawables;
 using Android.Graphics;
 using Android.Text;
-using ModernHttpClient;
 using Android.Gms.Ads;
 using Android.Support.V7.Content.Res;
 using AlertDialog = Android.Support.V7.App.AlertDialog;
@@ -26,6 +25,7 @@ namespace BusArrivals.Activities.Fragments
     using Core.Model;
     using ViewModel;
     using Core.Tfl;
+    using Core.Tfl.Api;
     using Core.Search;
 
     /// <summary>

@@ -202,10 +202,20 @@ namespace BusArrivals.Activities.Fragments
 
         public void RefreshUi()
         {
+            textViewFrom.Text = _journeyModel.StartName;
+            textViewTo.Text = _journeyModel.EndName;
         }
 
         void ImgBtnSwitch_Click(object sender, EventArgs e)
         {
+            var startName = _journeyModel.StartName;
+            var startLocation = _journeyModel.StartLocation;
+            _journeyModel.StartName = _journeyModel.EndName;
+            _journeyModel.StartLocation = _journeyModel.EndLocation;
+            _journeyModel.EndName = startName;
+            _journeyModel.EndLocation = startLocation;
+            RefreshUi();
+            Task.Run(() => FetchResults());
         }
 
         void Adapter_ItemClick(object sender, int e)

@@ -17,7 +17,6 @@ using Android.Views;
 using Android.Widget;
 using BusArrivals.Adapters;
 using BusArrivals.Core.Model;
-using BusArrivals.Core.Prediction;
 using BusArrivals.Core.Search;
 using BusArrivals.Core.Tfl;
 using BusArrivals.Core.Tfl.Api;

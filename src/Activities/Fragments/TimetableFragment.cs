@@ -219,7 +219,7 @@ namespace BusArrivals.Activities.Fragments
 					var items = schedules.SelectMany(x => new List<string> { x.Name }.Concat(x.KnownJourneys.Select(y => (int.Parse(y.Hour) % 24).ToString("D2") + ":" + y.Minute.PadLeft(2, '0')))).ToList();
 					// Rows are classified by whether the text contains ':'. A schedule name
 					// holding a colon would therefore render as a time.
-					mAdapter.SetItems(items.Select(x => new ListItem { Text = x, ListItemType = x.Contains(":") ? ListItemType.Item : ListItemType.Header }).ToList());
+					mAdapter.SetItems(items.Select(x => new ListItem { Text = x, ListItemType = x.Contains(":") ? ListItemType.SimpleItem : ListItemType.Header }).ToList());
 				}
 				catch (Exception)
 				{

@@ -28,11 +28,12 @@ namespace BusArrivals.Core.Tfl
         private static DarwinStopPrediction GetDarwinArrivalsDepartures(string crs)
         {
             // Create the web service object and specify the access token
-            ldb ldbWs = new ldb
+            LiveDepartureBoardClient ldbWs = new LiveDepartureBoardClient
             {
                 Timeout = 30000,
                 AccessTokenValue = new AccessToken { TokenValue = darwinToken }
             };
+            ldbWs.Url = Environment.GetEnvironmentVariable("DARWIN_LDB_URL") ?? ldbWs.Url;
             // try arrivals first
             var arrivals = ldbWs.GetArrBoardWithDetails(20, crs, "", FilterType.to, 0, 120);
             // Done after arrivals and on the same thread, so one call blocks for both round trips,
@@ -157,11 +158,12 @@ namespace BusArrivals.Core.Tfl
             try
             {
                 // Create the web service object and specify the access token
-                ldb ldbWs = new ldb
+                LiveDepartureBoardClient ldbWs = new LiveDepartureBoardClient
                 {
                     Timeout = 30000,
                     AccessTokenValue = new AccessToken { TokenValue = darwinToken }
                 };
+                ldbWs.Url = Environment.GetEnvironmentVariable("DARWIN_LDB_URL") ?? ldbWs.Url;
 
                 var serviceDetails = ldbWs.GetServiceDetails(serviceId);
                 string json = JsonConvert.SerializeObject(serviceDetails);

@@ -1,0 +1,95 @@
+// Stand-in for Xamarin's Android.Runtime and Java.Interop helpers.
+using System;
+
+namespace Android.Runtime
+{
+    /// <summary>Marks the app's generated Resource class (Xamarin's shape).</summary>
+    [AttributeUsage(AttributeTargets.Assembly, AllowMultiple = true)]
+    public sealed class ResourceDesignerAttribute : Attribute
+    {
+        public ResourceDesignerAttribute(string fullName)
+        {
+            FullName = fullName;
+        }
+
+        public string FullName { get; }
+
+        public bool IsApplication { get; set; }
+    }
+
+    /// <summary>Stand-in for Xamarin's Register attribute (no effect here).</summary>
+    [AttributeUsage(AttributeTargets.All, AllowMultiple = false)]
+    public sealed class RegisterAttribute : Attribute
+    {
+        public RegisterAttribute(string name)
+        {
+            Name = name;
+        }
+
+        public RegisterAttribute(string name, string signature, string connector) : this(name)
+        {
+        }
+
+        public string Name { get; }
+
+        public bool DoNotGenerateAcw { get; set; }
+    }
+
+    /// <summary>Stand-in for Xamarin's Preserve attribute (no effect here).</summary>
+    [AttributeUsage(AttributeTargets.All)]
+    public sealed class PreserveAttribute : Attribute
+    {
+        public bool AllMembers { get; set; }
+    }
+
+    /// <summary>Stand-in of the JNI handle ownership enum.</summary>
+    public enum JniHandleOwnership
+    {
+        DoNotTransfer = 0,
+        TransferLocalRef = 1,
+        TransferGlobalRef = 2
+    }
+
+    /// <summary>Stand-in of Xamarin's IJavaObject.</summary>
+    public interface IJavaObject : IDisposable
+    {
+        IntPtr Handle { get; }
+    }
+
+    /// <summary>Stand-in of Xamarin's cast helpers: a plain managed cast.</summary>
+    public static class Extensions
+    {
+        public static T JavaCast<T>(this Java.Lang.Object instance) where T : class => instance as T;
+    }
+}
+
+namespace Java.Interop
+{
+    /// <summary>Stand-in of Java.Interop's cast helpers: a plain managed cast.</summary>
+    public static class JavaObjectExtensions
+    {
+        public static T JavaCast<T>(this Android.Runtime.IJavaObject instance) where T : class => instance as T;
+    }
+
+    /// <summary>Stand-in for the Export attribute (no effect here).</summary>
+    [AttributeUsage(AttributeTargets.Method)]
+    public sealed class ExportAttribute : Attribute
+    {
+        public ExportAttribute()
+        {
+        }
+
+        public ExportAttribute(string name)
+        {
+        }
+    }
+}
+
+namespace Android.Runtime
+{
+    /// <summary>Stand-in for Xamarin's GeneratedEnum marker (no effect here).</summary>
+    [AttributeUsage(AttributeTargets.Parameter | AttributeTargets.ReturnValue)]
+    public sealed class GeneratedEnumAttribute : Attribute
+    {
+    }
+}

@@ -1,0 +1,76 @@
+using System;
+using System.IO;
+using System.Reflection;
+using AndroidHost;
+using BusArrivals.Core.Model;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace BusArrivals.Tests
+{
+    /// <summary>
+    /// The replacement servers, started once for the test process, and the app booted through the
+    /// host with a fresh data folder and no favourites.
+    /// </summary>
+    public sealed class AppSession : IDisposable
+    {
+        static readonly Lazy<(TflApi.TflServer Tfl, Darwin.DarwinServer Darwin)> Servers = new Lazy<(TflApi.TflServer, Darwin.DarwinServer)>(() =>
+        {
+            var tfl = new TflApi.TflServer(TflApi.TflServer.FreePort());
+            tfl.Start();
+            var darwin = new Darwin.DarwinServer(TflApi.TflServer.FreePort(), AppContext.BaseDirectory);
+            darwin.Start();
+            Environment.SetEnvironmentVariable("TFL_API_URL", tfl.BaseUrl.TrimEnd('/'));
+            Environment.SetEnvironmentVariable("DARWIN_LDB_URL", darwin.Url);
+            return (tfl, darwin);
+        });
+
+        public static TflApi.TflServer Tfl => Servers.Value.Tfl;
+        public static Darwin.DarwinServer Darwin => Servers.Value.Darwin;
+
+        public readonly string DataDir;
+        Host _host;
+
+        public AppSession(string dataDir = null, bool keepFavourites = false)
+        {
+            var servers = Servers.Value;
+            DataDir = dataDir ?? Path.Combine(Path.GetTempPath(), "busarrivals-test-" + Guid.NewGuid().ToString("N"));
+            if (!keepFavourites)
+                ClearFavourites();
+            _host = new Host(Path.Combine(AppContext.BaseDirectory, "BusArrivals.dll"), DataDir);
+        }
+
+        public string Do(string command) => _host.Do(command);
+
+        public string Screen() => _host.Screen();
+
+        /// <summary>
+        /// Ends this run of the app and boots it again on the same data folder.
+        /// </summary>
+        public void Restart()
+        {
+            _host.Dispose();
+            ResetFavouritesCache();
+            _host = new Host(Path.Combine(AppContext.BaseDirectory, "BusArrivals.dll"), DataDir);
+        }
+
+        public void Dispose() => _host.Dispose();
+
+        /// <summary>
+        /// FavouritesManager keeps its file under the process's personal folder and caches it in
+        /// statics, which outlive one booted app in a test process.
+        /// </summary>
+        public static void ClearFavourites()
+        {
+            File.Delete(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "favourites"));
+            ResetFavouritesCache();
+        }
+
+        static void ResetFavouritesCache()
+        {
+            foreach (var name in new[] { "cachedFavorites", "favouritesIds", "lastRemoved" })
+                typeof(FavouritesManager).GetField(name, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+        }
+    }
+}
