@@ -36,8 +36,7 @@ namespace BusArrivals.Tests
         {
             var servers = Servers.Value;
             DataDir = dataDir ?? Path.Combine(Path.GetTempPath(), "busarrivals-test-" + Guid.NewGuid().ToString("N"));
-            if (!keepFavourites)
-                ClearFavourites();
+            UseFavouritesFile(Path.Combine(DataDir, "files", "favourites"), keepFavourites);
             _host = new Host(Path.Combine(AppContext.BaseDirectory, "BusArrivals.dll"), DataDir);
         }
 
@@ -51,26 +50,25 @@ namespace BusArrivals.Tests
         public void Restart()
         {
             _host.Dispose();
-            ResetFavouritesCache();
+            UseFavouritesFile(Path.Combine(DataDir, "files", "favourites"), true);
             _host = new Host(Path.Combine(AppContext.BaseDirectory, "BusArrivals.dll"), DataDir);
         }
 
         public void Dispose() => _host.Dispose();
 
         /// <summary>
-        /// FavouritesManager keeps its file under the process's personal folder and caches it in
-        /// statics, which outlive one booted app in a test process.
+        /// FavouritesManager keeps its file path and cache in statics, fixed once per process on
+        /// Mono (HOME is read at start), so each booted app is pointed at its own files folder.
         /// </summary>
-        public static void ClearFavourites()
+        static void UseFavouritesFile(string path, bool keep)
         {
-            File.Delete(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "favourites"));
-            ResetFavouritesCache();
-        }
-
-        static void ResetFavouritesCache()
-        {
+            const BindingFlags Statics = BindingFlags.Static | BindingFlags.NonPublic;
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            if (!keep)
+                File.Delete(path);
+            typeof(FavouritesManager).GetField("path", Statics).SetValue(null, path);
             foreach (var name in new[] { "cachedFavorites", "favouritesIds", "lastRemoved" })
-                typeof(FavouritesManager).GetField(name, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+                typeof(FavouritesManager).GetField(name, Statics).SetValue(null, null);
         }
     }
 }
