@@ -17,14 +17,29 @@ namespace BusArrivals.Tests
     {
         static readonly Lazy<(TflApi.TflServer Tfl, Darwin.DarwinServer Darwin)> Servers = new Lazy<(TflApi.TflServer, Darwin.DarwinServer)>(() =>
         {
-            var tfl = new TflApi.TflServer(TflApi.TflServer.FreePort());
+            var tfl = new TflApi.TflServer(TflApi.TflServer.FreePort()) { UtcNow = ServiceClock };
             tfl.Start();
-            var darwin = new Darwin.DarwinServer(TflApi.TflServer.FreePort(), AppContext.BaseDirectory);
+            var darwin = new Darwin.DarwinServer(TflApi.TflServer.FreePort(), AppContext.BaseDirectory)
+            {
+                Clock = () => TimeZoneInfo.ConvertTimeFromUtc(ServiceClock(), London)
+            };
             darwin.Start();
             Environment.SetEnvironmentVariable("TFL_API_URL", tfl.BaseUrl.TrimEnd('/'));
             Environment.SetEnvironmentVariable("DARWIN_LDB_URL", darwin.Url);
             return (tfl, darwin);
         });
+
+        static readonly TimeZoneInfo London = TimeZoneInfo.FindSystemTimeZoneById("Europe/London");
+        static readonly DateTime Started = DateTime.UtcNow;
+
+        /// <summary>
+        /// The servers' clock: next week's Wednesday at noon in London, going on with real time, so
+        /// that every line runs whenever the tests are run.
+        /// </summary>
+        public static readonly DateTime ServiceNoonUtc = TimeZoneInfo.ConvertTimeToUtc(
+            TimeZoneInfo.ConvertTimeFromUtc(Started, London).Date.AddDays(7 + ((int)DayOfWeek.Wednesday - (int)TimeZoneInfo.ConvertTimeFromUtc(Started, London).DayOfWeek + 7) % 7).AddHours(12), London);
+
+        public static DateTime ServiceClock() => ServiceNoonUtc + (DateTime.UtcNow - Started);
 
         public static TflApi.TflServer Tfl => Servers.Value.Tfl;
         public static Darwin.DarwinServer Darwin => Servers.Value.Darwin;
