@@ -11,8 +11,8 @@ namespace BusArrivals.Activities
     /// <summary>
     /// Base of the app's screens: sets the layout GetLayoutId names and its toolbar as the action
     /// bar. A layout with a FragmentContainer gets the main navigation: an options menu whose
-    /// screens replace the one in FragmentContainer, starting with Favourites. Favourites opens
-    /// its own screens in that container too, so they take its place until Back.
+    /// screens take the place of the one shown, starting with Favourites. Favourites opens
+    /// its own screens in FragmentContainer, where it is shown, so they take its place until Back.
     /// </summary>
     public abstract class BaseActivity : AppCompatActivity
     {
@@ -58,7 +58,7 @@ namespace BusArrivals.Activities
                     ShowScreen(new FavouritesFragment());
                     return true;
                 case Resource.Id.nav_search:
-                    ShowScreen(new SearchPlacesFragment());
+                    ShowScreen(new SearchPlacesFragment(), Resource.Id.content_frame);
                     return true;
                 case Resource.Id.nav_nearby:
                     ShowScreen(new NearbyPlacesFragment());
@@ -77,15 +77,21 @@ namespace BusArrivals.Activities
         }
 
         /// <summary>
-        /// Clears the back stack, as a navigation drawer does, and shows the screen in
-        /// FragmentContainer.
+        /// Clears the back stack, as a navigation drawer does, and shows the screen in place of
+        /// every other one, in the container where it opens its own screens (the search screen
+        /// opens stops in content_frame, the others in FragmentContainer).
         /// </summary>
-        private void ShowScreen(Fragment fragment)
+        private void ShowScreen(Fragment fragment, int containerId = Resource.Id.FragmentContainer)
         {
-            SupportFragmentManager.PopBackStack(null, Android.Support.V4.App.FragmentManager.PopBackStackInclusive);
-            SupportFragmentManager.BeginTransaction()
-                .Replace(Resource.Id.FragmentContainer, fragment)
-                .Commit();
+            while (SupportFragmentManager.PopBackStackImmediate())
+            {
+            }
+            var transaction = SupportFragmentManager.BeginTransaction();
+            foreach (var shown in SupportFragmentManager.Fragments)
+            {
+                transaction.Remove(shown);
+            }
+            transaction.Add(containerId, fragment).Commit();
         }
     }
 }

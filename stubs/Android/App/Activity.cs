@@ -151,6 +151,10 @@ namespace Android.App
             {
                 return;
             }
+            foreach (var item in (Menu as Menu)?.Items.Where(i => i.Expanded).ToList() ?? new List<MenuItem>())
+            {
+                item.CollapseActionView();
+            }
             foreach (var f in MenuContributors)
             {
                 DestroyFragmentMenu(f);
@@ -257,6 +261,10 @@ namespace Android.App
                 below.Resume();
             }
             Stop();
+            foreach (var item in (Menu as Menu)?.Items.Where(i => i.Expanded).ToList() ?? new List<MenuItem>())
+            {
+                item.CollapseActionView();
+            }
             foreach (var f in MenuContributors)
             {
                 DestroyFragmentMenu(f);

@@ -112,6 +112,13 @@ namespace Android.Views
             return true;
         }
 
+        /// <summary>As the toolbar does when the menu is rebuilt: a search box collapses and its query is cleared.</summary>
+        internal void CollapseActionView()
+        {
+            Expanded = false;
+            (ActionView as global::Android.Support.V7.Widget.SearchView)?.SetQuery("", false);
+        }
+
         internal bool Click() => ClickHandler?.Invoke() ?? false;
     }
 
