@@ -141,6 +141,8 @@ namespace AndroidHost
                         StandIn.LastLocation = new Location(LocationManager.GpsProvider) { Latitude = lat, Longitude = lon, Accuracy = 10 };
                         return null;
                     }
+                case "fragment":
+                    return ShowFragment(activity, args);
                 case "back":
                     if (dialog != null)
                     {
@@ -155,6 +157,35 @@ namespace AndroidHost
                 default:
                     return "unknown command " + verb;
             }
+        }
+
+        /// <summary>
+        /// Shows an app fragment, by type name, in place of those shown (back stack cleared), as a
+        /// navigation menu does: in the container named, else in the one of the fragment on screen.
+        /// </summary>
+        static string ShowFragment(Activity activity, string[] args)
+        {
+            var type = args.Length == 0 ? null : StandIn.AppAssembly.GetTypes().FirstOrDefault(t => typeof(Android.Support.V4.App.Fragment).IsAssignableFrom(t) && (t.Name == args[0] || t.FullName == args[0]));
+            if (!(activity is Android.Support.V4.App.FragmentActivity fa) || type == null)
+            {
+                return "usage: fragment <type name> [container]: no such fragment";
+            }
+            var fm = fa.SupportFragmentManager;
+            var container = args.Length > 1 ? Res.FindId(args[1]) : fm.Added.Where(f => f.View != null).OrderByDescending(f => f.ShownSeq).FirstOrDefault()?.ContainerId ?? 0;
+            if (container == 0 || !(activity.FindViewById(container) is ViewGroup))
+            {
+                return "no container " + (args.Length > 1 ? args[1] : "shown");
+            }
+            while (fm.PopBackStackImmediate())
+            {
+            }
+            var transaction = fm.BeginTransaction();
+            foreach (var f in fm.Fragments)
+            {
+                transaction.Remove(f);
+            }
+            transaction.Add(container, (Android.Support.V4.App.Fragment)Activator.CreateInstance(type)).Commit();
+            return null;
         }
 
         static MenuItem MenuItemFor(Activity activity, string name) =>
