@@ -89,7 +89,7 @@ namespace Android.Content.Res
                         var name = (string)e.Attribute("name");
                         if (name != null && e.Name.LocalName != "style")
                         {
-                            _values[e.Name.LocalName + "/" + name] = e.Value.Trim();
+                            _values[e.Name.LocalName + "/" + name] = e.Name.LocalName == "string-array" ? string.Join("\n", e.Elements().Select(i => i.Value.Trim())) : e.Value.Trim();
                         }
                     }
                 }

@@ -280,6 +280,18 @@ namespace Android.Widget
 
         internal override IAdapter RawAdapter => _adapter;
 
+        /// <summary>android:entries="@array/x" gives the spinner its items.</summary>
+        internal override void ApplyAttributes(IAttributeSet attrs)
+        {
+            base.ApplyAttributes(attrs);
+            var entries = attrs.GetAttributeValue(null, "entries");
+            var items = entries == null ? null : Content.Res.Resources.Value("string-array", entries.Split('/').Last());
+            if (items != null)
+            {
+                Adapter = new ArrayAdapter<string>(Context, Android.Resource.Layout.SimpleSpinnerDropDownItem, items.Split('\n'));
+            }
+        }
+
         public IOnItemSelectedListener OnItemSelectedListener
         {
             get { return _listener; }
