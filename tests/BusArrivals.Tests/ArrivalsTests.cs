@@ -19,7 +19,16 @@ namespace BusArrivals.Tests
             app.Do("type action_search " + query);
             app.Do("wait 500");
             app.Do("tap recList " + row);
-            return app.Do("wait 300");
+            return Settled(app);
+        }
+
+        /// <summary>Waits until the arrivals have been fetched (the first fetch of a run is slow).</summary>
+        static string Settled(AppSession app)
+        {
+            var screen = app.Do("wait 200");
+            for (var i = 0; i < 30 && screen.Contains("[refreshing]"); i++)
+                screen = app.Do("wait 100");
+            return screen;
         }
 
         static int[] DueMinutes(string screen) =>
@@ -117,7 +126,7 @@ namespace BusArrivals.Tests
                 Assert.Contains("textTitle TextView \"Clapham Junction Station\"", screen);
                 Assert.Matches("\\[1\\]\\s+- LinearLayout\\s+textListitem TextView \"05:26\"", screen);
                 app.Do("menu action_details");
-                screen = app.Do("wait 300");
+                screen = Settled(app);
                 Assert.Contains("title: Clapham Junction Station", screen);
                 Assert.Contains("txtTime TextView", screen);
 
