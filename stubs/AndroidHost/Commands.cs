@@ -66,8 +66,7 @@ namespace AndroidHost
                         {
                             return "no check box " + rest;
                         }
-                        v.PerformClick();
-                        return null;
+                        return Click(v);
                     }
                 case "select":
                     {
@@ -256,6 +255,10 @@ namespace AndroidHost
 
         static string Click(View v)
         {
+            while (v.PassesTouch && v.Parent is View p)
+            {
+                v = p;
+            }
             if (!v.Enabled)
             {
                 return "disabled";

@@ -238,7 +238,7 @@ namespace Google.Places
 
         static List<Entry> ReadGazetteer()
         {
-            var path = Path.Combine(Path.GetDirectoryName(typeof(GazetteerClient).Assembly.Location), "places.txt");
+            var path = Path.Combine(Path.GetDirectoryName(new Uri(typeof(GazetteerClient).Assembly.CodeBase).LocalPath), "places.txt");
             return File.ReadAllLines(path)
                 .Where(line => !line.StartsWith("#"))
                 .Select(line => line.Split('|'))

@@ -82,6 +82,9 @@ namespace Android.Views
 
         public bool Focusable { get; set; }
 
+        /// <summary>Set by a layout's android:clickable="false": a finger's tap on it reaches its parent.</summary>
+        internal bool PassesTouch { get; private set; }
+
         public View RootView
         {
             get
@@ -173,6 +176,7 @@ namespace Android.Views
             {
                 Enabled = false;
             }
+            PassesTouch = attrs.GetAttributeValue(null, "clickable") == "false";
         }
 
         public void RequestFocus()
