@@ -131,6 +131,10 @@ namespace AndroidHost
                 {
                     sb.Append(' ').Append(state);
                 }
+                if (v.TranslationY != 0)
+                {
+                    sb.Append(" translationY=").Append(v.TranslationY.ToString(System.Globalization.CultureInfo.InvariantCulture));
+                }
                 if (!v.Enabled)
                 {
                     sb.Append(" [disabled]");

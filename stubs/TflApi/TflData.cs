@@ -12,6 +12,8 @@ namespace TflApi
     public class Stop
     {
         public string Id, Name, Type, Crs, Letter, Sms, Towards, Platform;
+        /// <summary>The vehicle feed sends "null" as this stop's letter, as TfL's does for some stops.</summary>
+        public bool VehicleFeedNoLetter;
         public double Lat, Lon;
         public Stop Parent;
         public List<Stop> Children = new List<Stop>();
@@ -138,6 +140,7 @@ namespace TflApi
                 Letter = (string)s["letter"],
                 Sms = (string)s["sms"],
                 Towards = (string)s["towards"],
+                VehicleFeedNoLetter = (bool?)s["vehicleFeedNoLetter"] ?? false,
                 Parent = parent
             };
             Stops.Add(stop.Id, stop);

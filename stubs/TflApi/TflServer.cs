@@ -220,7 +220,7 @@ namespace TflApi
                         yield return (route, i);
         }
 
-        object Prediction(Trip trip, int i, DateTime now)
+        object Prediction(Trip trip, int i, DateTime now, bool vehicleFeed = false)
         {
             var route = trip.Route;
             var stop = route.Stops[i];
@@ -235,7 +235,7 @@ namespace TflApi
                 stationName = stop.Name,
                 lineId = route.Line.Id,
                 lineName = route.Line.Name,
-                platformName = route.Platforms[i]?.Platform ?? stop.Letter ?? "",
+                platformName = vehicleFeed && stop.VehicleFeedNoLetter ? "null" : route.Platforms[i]?.Platform ?? stop.Letter ?? "",
                 direction = route.Direction,
                 bearing = "",
                 destinationNaptanId = route.Destination.Id,
@@ -279,7 +279,7 @@ namespace TflApi
                 var route = line.Routes[n / 50];
                 var trip = Data.Trips(route, now, now.AddHours(3)).FirstOrDefault(x => x.VehicleId == vehicleId);
                 if (trip != null)
-                    return Enumerable.Range(0, route.Stops.Count).Where(i => trip.At(i) >= now).Select(i => Prediction(trip, i, now)).ToList();
+                    return Enumerable.Range(0, route.Stops.Count).Where(i => trip.At(i) >= now).Select(i => Prediction(trip, i, now, true)).ToList();
             }
             return new List<object>();
         }

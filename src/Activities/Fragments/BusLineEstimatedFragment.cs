@@ -253,7 +253,7 @@ namespace BusArrivals.Activities.Fragments
 			
 			var fragment = new BusStopPredictionsFragment();
 			fragment.SetArguments(naptanId, stationName, platformName, icsId);
-			transaction.Replace(Resource.Id.Container, fragment);
+			transaction.Replace((this.ParentFragment ?? this).Id, fragment);
 			transaction.AddToBackStack(null);
 			
 			transaction.Commit();

@@ -134,7 +134,7 @@ namespace BusArrivals.Activities.Fragments
             var newFragment = new BusStopPredictionsFragment();
             newFragment.SetArguments(matchedStop.Id, matchedStop.Name, matchedStop.StopLetter, null);
 
-            transaction.Replace(Resource.Id.content_frame_sub, newFragment);
+            transaction.Replace(ParentFragment.Id, newFragment);
             transaction.AddToBackStack(null);
             transaction.Commit();
         }
@@ -402,7 +402,7 @@ namespace BusArrivals.Activities.Fragments
             var newFragment = new BusStopPredictionsFragment();
             newFragment.SetArguments(matchedStop.Id, matchedStop.Name, matchedStop.StopLetter, null);
 
-            transaction.Replace(Resource.Id.content_frame_sub, newFragment);
+            transaction.Replace(ParentFragment.Id, newFragment);
             transaction.AddToBackStack(null);
             transaction.Commit();
         }

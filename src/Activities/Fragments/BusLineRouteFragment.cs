@@ -120,13 +120,13 @@ namespace BusArrivals.Activities.Fragments
 
 
             // The transaction goes through the parent's manager so the arrivals screen replaces
-            // the parent's sub frame, not this fragment's content.
+            // the parent in its frame, not this fragment's content.
             Android.Support.V4.App.FragmentTransaction transaction = ParentFragment.FragmentManager.BeginTransaction();
 
             var newFragment = new BusStopPredictionsFragment();
             newFragment.SetArguments(matchedStop.Id, matchedStop.Name, matchedStop.StopLetter, null);
 
-            transaction.Replace(Resource.Id.content_frame_sub, newFragment);
+            transaction.Replace(ParentFragment.Id, newFragment);
             transaction.AddToBackStack(null);
             transaction.Commit();
         }

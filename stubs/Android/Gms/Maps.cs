@@ -335,6 +335,10 @@ namespace Android.Gms.Maps
             var bounds = Projection.VisibleRegion.LatLngBounds;
             var text = new StringBuilder(string.Format(CultureInfo.InvariantCulture, "camera {0} zoom {1:0.##} tilt {2:0.#} bearing {3:0.#}, visible {4} to {5}",
                 c.Target.Short, c.Zoom, c.Tilt, c.Bearing, bounds.Southwest.Short, bounds.Northeast.Short));
+            if (MyLocationEnabled)
+            {
+                text.Append(", my location");
+            }
             for (var i = 0; i < _markers.Count; i++)
             {
                 text.Append("\nmarker ").Append(i).Append(": ").Append(_markers[i].Title).Append(" @").Append(_markers[i].Position.Short);

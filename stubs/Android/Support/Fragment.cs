@@ -50,6 +50,8 @@ namespace Android.Support.V4.App
 
         public string Tag => FragmentTag;
 
+        public int Id => ContainerId;
+
         public void SetHasOptionsMenu(bool hasMenu) => HasOptionsMenu = hasMenu;
 
         public string GetString(int resId) => global::Android.Content.Res.Resources.Instance.GetString(resId);
