@@ -51,12 +51,13 @@ namespace AndroidHost
             StandIn.Loop = _loop;
             var launcher = StandIn.AppAssembly.GetTypes().FirstOrDefault(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true)
                 ?? throw new InvalidOperationException("No activity with MainLauncher = true");
+            var busy = BusyWorkers();
             _loop.Invoke(() =>
             {
                 Application.Context = new Application();
                 Activity.Launch(new Intent(Application.Context, launcher));
             });
-            _loop.WaitIdle(QuietMs, CapMs);
+            Settle(busy);
         }
 
         static FieldInfo AppDomainField() => typeof(AppDomain).GetField("UnhandledException", BindingFlags.Instance | BindingFlags.NonPublic)
@@ -83,6 +84,7 @@ namespace AndroidHost
         public string Do(string command)
         {
             string error = null;
+            var busy = BusyWorkers();
             command = (command ?? "").Trim();
             if (command.StartsWith("wait", StringComparison.OrdinalIgnoreCase))
             {
@@ -101,9 +103,28 @@ namespace AndroidHost
                     error = "exception: " + e.GetType().Name + ": " + e.Message;
                 }
             }
-            _loop.WaitIdle(QuietMs, CapMs);
+            Settle(busy);
             var screen = Screen();
             return error == null ? screen : "! " + error + "\n" + screen;
+        }
+
+        static int BusyWorkers()
+        {
+            System.Threading.ThreadPool.GetMaxThreads(out var max, out _);
+            System.Threading.ThreadPool.GetAvailableThreads(out var free, out _);
+            return max - free;
+        }
+
+        /// <summary>Waits until the UI loop is idle and the app's pool work (Task.Run, timers) begun since <paramref name="busy"/> was counted has ended.</summary>
+        void Settle(int busy)
+        {
+            var start = DateTime.UtcNow;
+            _loop.WaitIdle(QuietMs, CapMs);
+            while (BusyWorkers() > busy && (DateTime.UtcNow - start).TotalMilliseconds < CapMs)
+            {
+                System.Threading.Thread.Sleep(20);
+                _loop.WaitIdle(QuietMs, CapMs);
+            }
         }
 
         /// <summary>The screen as a person sees it now.</summary>
