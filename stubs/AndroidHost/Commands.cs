@@ -40,8 +40,21 @@ namespace AndroidHost
                         {
                             return "usage: type <target> <text>";
                         }
-                        var v = Find(activity, dialog, args[0]);
-                        var text = rest.Length > args[0].Length ? rest.Substring(args[0].Length + 1) : "";
+                        // The target may be several words (a view's text); the longest that matches wins.
+                        // An open dialog is modal: only its views take text then.
+                        View v = null;
+                        var words = 1;
+                        for (var n = args.Length; n >= 1 && v == null; n--)
+                        {
+                            v = Find(activity, dialog, string.Join(" ", args.Take(n)), dialog?.StandInView);
+                            words = n;
+                        }
+                        var skip = 0;
+                        foreach (var w in args.Take(words))
+                        {
+                            skip = rest.IndexOf(w, skip, StringComparison.Ordinal) + w.Length;
+                        }
+                        var text = rest.Length > skip ? rest.Substring(skip + 1) : "";
                         switch (v)
                         {
                             case EditText et:
