@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
+using System.Threading;
 using System.Threading.Tasks;
 using System.Xml.Linq;
 using Xunit;
@@ -71,10 +72,16 @@ namespace BusArrivals.Tests
             using (var app = new AppSession())
             {
                 app.Restart();
-                DropFaultedTask();
-                GC.Collect();
-                GC.WaitForPendingFinalizers();
-                var screen = app.Do("screen");
+                var dropper = new Thread(DropFaultedTask);
+                dropper.Start();
+                dropper.Join();
+                var screen = "";
+                for (var i = 0; i < 20 && !screen.Contains("task error"); i++)
+                {
+                    GC.Collect();
+                    GC.WaitForPendingFinalizers();
+                    screen = app.Do("screen");
+                }
                 Assert.Contains("title: task error", screen);
                 Assert.Contains("unobserved boom", screen);
                 Assert.DoesNotContain("-- dialog --", app.Do("back"));
