@@ -139,7 +139,7 @@ namespace AndroidHost
                 {
                     sb.Append(" [selected]");
                 }
-                if (v.Background != null && !(v.Background is Android.Graphics.Drawables.ColorDrawable))
+                if (v.Background != null && (!(v.Background is Android.Graphics.Drawables.ColorDrawable) || v.GetType() == typeof(View)))
                 {
                     sb.Append(" bg=").Append(v.Background);
                 }

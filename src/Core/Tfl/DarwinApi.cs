@@ -17,9 +17,14 @@ namespace BusArrivals.Core.Tfl
 
         public static async Task<DarwinStopPrediction> GetDarwinArrivalsDeparturesAsync(string crs)
         {
-            // Exceptions from the board requests are not caught here and surface from the awaited
-            // task.
-            return await Task.Run(() => GetDarwinArrivalsDepartures(crs));
+            try
+            {
+                return await Task.Run(() => GetDarwinArrivalsDepartures(crs));
+            }
+            catch (System.Exception)
+            {
+                return null;
+            }
         }
 
         /// <summary>
