@@ -617,7 +617,7 @@ namespace BusArrivals.Activities.Fragments
                         LineName = checkbox.Tag.ToString()
                     }, null);
                     var ft = FragmentManager.BeginTransaction();
-                    ft.Replace(Resource.Id.fragment_container, newFrag);
+                    ft.Replace(Id, newFrag);
                     ft.AddToBackStack(null);
                     ft.Commit();
                 })
@@ -685,7 +685,7 @@ namespace BusArrivals.Activities.Fragments
                 }
                 TimetableFragment newFrag = TimetableFragment.NewIstance(tiemtableBundle, null);
                 var ft = FragmentManager.BeginTransaction();
-                ft.Replace(Resource.Id.fragment_container, newFrag);
+                ft.Replace(Id, newFrag);
                 ft.AddToBackStack(null);
                 ft.Commit();
             };
@@ -752,7 +752,7 @@ namespace BusArrivals.Activities.Fragments
             };
             BusLineFragment newFrag = BusLineFragment.NewIstance(bundle, item.VehicleId);
             var ft = FragmentManager.BeginTransaction();
-            ft.Replace(Resource.Id.fragment_container, newFrag);
+            ft.Replace(Id, newFrag);
             ft.AddToBackStack(null);
             ft.Commit();
         }

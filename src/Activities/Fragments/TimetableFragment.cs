@@ -170,7 +170,7 @@ namespace BusArrivals.Activities.Fragments
 
 				var transaction = FragmentManager.BeginTransaction();
 				var fragment = NewIstance(bundle);
-				transaction.Replace(Resource.Id.fragment_container, fragment);
+				transaction.Replace(Id, fragment);
 				transaction.AddToBackStack(null);
 				transaction.Commit();
 			};
@@ -253,7 +253,7 @@ namespace BusArrivals.Activities.Fragments
 				var transaction = FragmentManager.BeginTransaction();
 				var fragment = new BusStopPredictionsFragment();
 				fragment.SetArguments(_timetableBundle.NaptanId, _timetableBundle.StationName, _timetableBundle.StopLetter);
-				transaction.Replace(Resource.Id.fragment_container, fragment);
+				transaction.Replace(Id, fragment);
 				transaction.AddToBackStack(null);
 				transaction.Commit();
 				return true;

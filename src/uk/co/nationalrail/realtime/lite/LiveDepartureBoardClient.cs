@@ -103,7 +103,7 @@ namespace BusArrivals.uk.co.nationalrail.realtime.lite {
         [System.Web.Services.Protocols.SoapHeaderAttribute("AccessTokenValue")]
         [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://thalesgroup.com/RTTI/2012-01-13/ldb/GetDepartureBoard", RequestElementName="GetDepartureBoardRequest", RequestNamespace="http://thalesgroup.com/RTTI/2017-10-01/ldb/", ResponseNamespace="http://thalesgroup.com/RTTI/2017-10-01/ldb/", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
         [return: System.Xml.Serialization.XmlElementAttribute("GetStationBoardResult")]
-        public StationBoard2 GetDepartureBoard(ushort numRows, string crs, string filterCrs, [System.ComponentModel.DefaultValueAttribute(FilterType.to)] FilterType filterType, int timeOffset, int timeWindow) {
+        public StationBoard2 GetDepartureBoard(ushort numRows, string crs, string filterCrs, [System.ComponentModel.DefaultValueAttribute(FilterType.to)] FilterType filterType, [System.ComponentModel.DefaultValueAttribute(0)] int timeOffset, [System.ComponentModel.DefaultValueAttribute(120)] int timeWindow) {
             object[] results = this.Invoke("GetDepartureBoard", new object[] {
                         numRows,
                         crs,
@@ -141,7 +141,7 @@ namespace BusArrivals.uk.co.nationalrail.realtime.lite {
         [System.Web.Services.Protocols.SoapHeaderAttribute("AccessTokenValue")]
         [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://thalesgroup.com/RTTI/2012-01-13/ldb/GetArrivalBoard", RequestElementName="GetArrivalBoardRequest", RequestNamespace="http://thalesgroup.com/RTTI/2017-10-01/ldb/", ResponseNamespace="http://thalesgroup.com/RTTI/2017-10-01/ldb/", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
         [return: System.Xml.Serialization.XmlElementAttribute("GetStationBoardResult")]
-        public StationBoard2 GetArrivalBoard(ushort numRows, string crs, string filterCrs, [System.ComponentModel.DefaultValueAttribute(FilterType.to)] FilterType filterType, int timeOffset, int timeWindow) {
+        public StationBoard2 GetArrivalBoard(ushort numRows, string crs, string filterCrs, [System.ComponentModel.DefaultValueAttribute(FilterType.to)] FilterType filterType, [System.ComponentModel.DefaultValueAttribute(0)] int timeOffset, [System.ComponentModel.DefaultValueAttribute(120)] int timeWindow) {
             object[] results = this.Invoke("GetArrivalBoard", new object[] {
                         numRows,
                         crs,
@@ -179,7 +179,7 @@ namespace BusArrivals.uk.co.nationalrail.realtime.lite {
         [System.Web.Services.Protocols.SoapHeaderAttribute("AccessTokenValue")]
         [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://thalesgroup.com/RTTI/2012-01-13/ldb/GetArrivalDepartureBoard", RequestElementName="GetArrivalDepartureBoardRequest", RequestNamespace="http://thalesgroup.com/RTTI/2017-10-01/ldb/", ResponseNamespace="http://thalesgroup.com/RTTI/2017-10-01/ldb/", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
         [return: System.Xml.Serialization.XmlElementAttribute("GetStationBoardResult")]
-        public StationBoard2 GetArrivalDepartureBoard(ushort numRows, string crs, string filterCrs, [System.ComponentModel.DefaultValueAttribute(FilterType.to)] FilterType filterType, int timeOffset, int timeWindow) {
+        public StationBoard2 GetArrivalDepartureBoard(ushort numRows, string crs, string filterCrs, [System.ComponentModel.DefaultValueAttribute(FilterType.to)] FilterType filterType, [System.ComponentModel.DefaultValueAttribute(0)] int timeOffset, [System.ComponentModel.DefaultValueAttribute(120)] int timeWindow) {
             object[] results = this.Invoke("GetArrivalDepartureBoard", new object[] {
                         numRows,
                         crs,
@@ -320,7 +320,7 @@ namespace BusArrivals.uk.co.nationalrail.realtime.lite {
         [System.Web.Services.Protocols.SoapHeaderAttribute("AccessTokenValue")]
         [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://thalesgroup.com/RTTI/2015-05-14/ldb/GetArrDepBoardWithDetails", RequestElementName="GetArrDepBoardWithDetailsRequest", RequestNamespace="http://thalesgroup.com/RTTI/2017-10-01/ldb/", ResponseNamespace="http://thalesgroup.com/RTTI/2017-10-01/ldb/", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
         [return: System.Xml.Serialization.XmlElementAttribute("GetStationBoardResult")]
-        public StationBoardWithDetails2 GetArrDepBoardWithDetails(ushort numRows, string crs, string filterCrs, [System.ComponentModel.DefaultValueAttribute(FilterType.to)] FilterType filterType, int timeOffset, int timeWindow) {
+        public StationBoardWithDetails2 GetArrDepBoardWithDetails(ushort numRows, string crs, string filterCrs, [System.ComponentModel.DefaultValueAttribute(FilterType.to)] FilterType filterType, [System.ComponentModel.DefaultValueAttribute(0)] int timeOffset, [System.ComponentModel.DefaultValueAttribute(120)] int timeWindow) {
             object[] results = this.Invoke("GetArrDepBoardWithDetails", new object[] {
                         numRows,
                         crs,
@@ -358,7 +358,7 @@ namespace BusArrivals.uk.co.nationalrail.realtime.lite {
         [System.Web.Services.Protocols.SoapHeaderAttribute("AccessTokenValue")]
         [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://thalesgroup.com/RTTI/2015-05-14/ldb/GetNextDepartures", RequestElementName="GetNextDeparturesRequest", RequestNamespace="http://thalesgroup.com/RTTI/2017-10-01/ldb/", ResponseNamespace="http://thalesgroup.com/RTTI/2017-10-01/ldb/", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
         [return: System.Xml.Serialization.XmlElementAttribute("DeparturesBoard")]
-        public DeparturesBoard2 GetNextDepartures(string crs, [System.Xml.Serialization.XmlArrayItemAttribute("crs", IsNullable=false)] string[] filterList, int timeOffset, int timeWindow) {
+        public DeparturesBoard2 GetNextDepartures(string crs, [System.Xml.Serialization.XmlArrayItemAttribute("crs", IsNullable=false)] string[] filterList, [System.ComponentModel.DefaultValueAttribute(0)] int timeOffset, [System.ComponentModel.DefaultValueAttribute(120)] int timeWindow) {
             object[] results = this.Invoke("GetNextDepartures", new object[] {
                         crs,
                         filterList,
@@ -392,7 +392,7 @@ namespace BusArrivals.uk.co.nationalrail.realtime.lite {
         [System.Web.Services.Protocols.SoapHeaderAttribute("AccessTokenValue")]
         [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://thalesgroup.com/RTTI/2015-05-14/ldb/GetNextDeparturesWithDetails", RequestElementName="GetNextDeparturesWithDetailsRequest", RequestNamespace="http://thalesgroup.com/RTTI/2017-10-01/ldb/", ResponseNamespace="http://thalesgroup.com/RTTI/2017-10-01/ldb/", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
         [return: System.Xml.Serialization.XmlElementAttribute("DeparturesBoard")]
-        public DeparturesBoardWithDetails2 GetNextDeparturesWithDetails(string crs, [System.Xml.Serialization.XmlArrayItemAttribute("crs", IsNullable=false)] string[] filterList, int timeOffset, int timeWindow) {
+        public DeparturesBoardWithDetails2 GetNextDeparturesWithDetails(string crs, [System.Xml.Serialization.XmlArrayItemAttribute("crs", IsNullable=false)] string[] filterList, [System.ComponentModel.DefaultValueAttribute(0)] int timeOffset, [System.ComponentModel.DefaultValueAttribute(120)] int timeWindow) {
             object[] results = this.Invoke("GetNextDeparturesWithDetails", new object[] {
                         crs,
                         filterList,
@@ -426,7 +426,7 @@ namespace BusArrivals.uk.co.nationalrail.realtime.lite {
         [System.Web.Services.Protocols.SoapHeaderAttribute("AccessTokenValue")]
         [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://thalesgroup.com/RTTI/2015-05-14/ldb/GetFastestDepartures", RequestElementName="GetFastestDeparturesRequest", RequestNamespace="http://thalesgroup.com/RTTI/2017-10-01/ldb/", ResponseNamespace="http://thalesgroup.com/RTTI/2017-10-01/ldb/", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
         [return: System.Xml.Serialization.XmlElementAttribute("DeparturesBoard")]
-        public DeparturesBoard2 GetFastestDepartures(string crs, [System.Xml.Serialization.XmlArrayItemAttribute("crs", IsNullable=false)] string[] filterList, int timeOffset, int timeWindow) {
+        public DeparturesBoard2 GetFastestDepartures(string crs, [System.Xml.Serialization.XmlArrayItemAttribute("crs", IsNullable=false)] string[] filterList, [System.ComponentModel.DefaultValueAttribute(0)] int timeOffset, [System.ComponentModel.DefaultValueAttribute(120)] int timeWindow) {
             object[] results = this.Invoke("GetFastestDepartures", new object[] {
                         crs,
                         filterList,
@@ -460,7 +460,7 @@ namespace BusArrivals.uk.co.nationalrail.realtime.lite {
         [System.Web.Services.Protocols.SoapHeaderAttribute("AccessTokenValue")]
         [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://thalesgroup.com/RTTI/2015-05-14/ldb/GetFastestDeparturesWithDetails", RequestElementName="GetFastestDeparturesWithDetailsRequest", RequestNamespace="http://thalesgroup.com/RTTI/2017-10-01/ldb/", ResponseNamespace="http://thalesgroup.com/RTTI/2017-10-01/ldb/", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
         [return: System.Xml.Serialization.XmlElementAttribute("DeparturesBoard")]
-        public DeparturesBoardWithDetails2 GetFastestDeparturesWithDetails(string crs, [System.Xml.Serialization.XmlArrayItemAttribute("crs", IsNullable=false)] string[] filterList, int timeOffset, int timeWindow) {
+        public DeparturesBoardWithDetails2 GetFastestDeparturesWithDetails(string crs, [System.Xml.Serialization.XmlArrayItemAttribute("crs", IsNullable=false)] string[] filterList, [System.ComponentModel.DefaultValueAttribute(0)] int timeOffset, [System.ComponentModel.DefaultValueAttribute(120)] int timeWindow) {
             object[] results = this.Invoke("GetFastestDeparturesWithDetails", new object[] {
                         crs,
                         filterList,
