@@ -160,11 +160,6 @@ namespace Android.Graphics
 
         public Typeface SetTypeface(Typeface typeface) => typeface;
 
-        public void GetTextBounds(string text, int start, int end, Rect bounds)
-        {
-            bounds.Set(0, 0, (int)((end - start) * TextSize * 0.6f), (int)TextSize);
-        }
-
         public float MeasureText(string text) => (text?.Length ?? 0) * TextSize * 0.6f;
 
         /// <summary>Stand-in of the text alignments.</summary>
@@ -181,36 +176,6 @@ namespace Android.Graphics
     public enum PaintFlags
     {
         AntiAlias = 1
-    }
-
-    /// <summary>Stand-in for android.graphics.Rect.</summary>
-    public class Rect : Java.Lang.Object
-    {
-        public int Left;
-        public int Top;
-        public int Right;
-        public int Bottom;
-
-        public Rect()
-        {
-        }
-
-        public Rect(int left, int top, int right, int bottom)
-        {
-            Set(left, top, right, bottom);
-        }
-
-        public void Set(int left, int top, int right, int bottom)
-        {
-            Left = left;
-            Top = top;
-            Right = right;
-            Bottom = bottom;
-        }
-
-        public int Width() => Right - Left;
-
-        public int Height() => Bottom - Top;
     }
 
     /// <summary>Stand-in for android.graphics.Typeface.</summary>

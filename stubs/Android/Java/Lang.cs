@@ -81,25 +81,6 @@ namespace Java.Lang
         public override int GetHashCode() => IntValue;
     }
 
-    /// <summary>Stand-in for java.lang.Runnable.</summary>
-    public interface IRunnable
-    {
-        void Run();
-    }
-
-    /// <summary>Stand-in for Xamarin's Runnable wrapper of an Action.</summary>
-    public class Runnable : Object, IRunnable
-    {
-        readonly Action _action;
-
-        public Runnable(Action action)
-        {
-            _action = action;
-        }
-
-        public virtual void Run() => _action?.Invoke();
-    }
-
     /// <summary>Stand-in for java.lang.Exception.</summary>
     public class Exception : System.Exception
     {

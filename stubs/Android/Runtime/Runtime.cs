@@ -35,13 +35,6 @@ namespace Android.Runtime
         public bool DoNotGenerateAcw { get; set; }
     }
 
-    /// <summary>Stand-in for Xamarin's Preserve attribute (no effect here).</summary>
-    [AttributeUsage(AttributeTargets.All)]
-    public sealed class PreserveAttribute : Attribute
-    {
-        public bool AllMembers { get; set; }
-    }
-
     /// <summary>Stand-in of the JNI handle ownership enum.</summary>
     public enum JniHandleOwnership
     {
@@ -71,18 +64,6 @@ namespace Java.Interop
         public static T JavaCast<T>(this Android.Runtime.IJavaObject instance) where T : class => instance as T;
     }
 
-    /// <summary>Stand-in for the Export attribute (no effect here).</summary>
-    [AttributeUsage(AttributeTargets.Method)]
-    public sealed class ExportAttribute : Attribute
-    {
-        public ExportAttribute()
-        {
-        }
-
-        public ExportAttribute(string name)
-        {
-        }
-    }
 }
 
 namespace Android.Runtime

@@ -52,15 +52,9 @@ namespace Android.Support.V7.Widget
             {
                 QueryTextChange?.Invoke(this, new QueryTextChangeEventArgs(true, _query));
             }
-            if (submit)
-            {
-                QueryTextSubmit?.Invoke(this, new QueryTextSubmitEventArgs(true, _query));
-            }
         }
 
         public event EventHandler<QueryTextChangeEventArgs> QueryTextChange;
-
-        public event EventHandler<QueryTextSubmitEventArgs> QueryTextSubmit;
 
         /// <summary>Stand-in for SearchView.QueryTextChangeEventArgs.</summary>
         public class QueryTextChangeEventArgs : EventArgs
@@ -76,19 +70,6 @@ namespace Android.Support.V7.Widget
             public string NewText { get; }
         }
 
-        /// <summary>Stand-in for SearchView.QueryTextSubmitEventArgs.</summary>
-        public class QueryTextSubmitEventArgs : EventArgs
-        {
-            public QueryTextSubmitEventArgs(bool handled, string query)
-            {
-                Handled = handled;
-                Query = query;
-            }
-
-            public bool Handled { get; set; }
-
-            public string Query { get; }
-        }
     }
 }
 

@@ -62,14 +62,6 @@ namespace Android.Text
         public override string ToString() => _text.ToString();
     }
 
-    /// <summary>Stand-in for android.text.SpannableString.</summary>
-    public class SpannableString : SpannableStringBuilder
-    {
-        public SpannableString(string text) : base(text)
-        {
-        }
-    }
-
     /// <summary>Stand-in for android.text.InputFilter.</summary>
     public interface IInputFilter
     {

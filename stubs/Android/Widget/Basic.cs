@@ -88,30 +88,6 @@ namespace Android.Widget
         }
     }
 
-    /// <summary>Stand-in for android.widget.RelativeLayout.</summary>
-    public class RelativeLayout : ViewGroup
-    {
-        public RelativeLayout(Context context) : base(context)
-        {
-        }
-
-        public RelativeLayout(Context context, IAttributeSet attrs) : base(context, attrs)
-        {
-        }
-    }
-
-    /// <summary>Stand-in for android.widget.ScrollView.</summary>
-    public class ScrollView : FrameLayout
-    {
-        public ScrollView(Context context) : base(context)
-        {
-        }
-
-        public ScrollView(Context context, IAttributeSet attrs) : base(context, attrs)
-        {
-        }
-    }
-
     /// <summary>Stand-in for android.widget.TextView: keeps its text (spans as plain text).</summary>
     public class TextView : View
     {
@@ -356,18 +332,6 @@ namespace Android.Widget
         public void SetImageResource(int resId) => Drawable = Drawable.FromId(resId);
 
         public void SetImageBitmap(Bitmap bitmap) => Drawable = new BitmapDrawable(bitmap);
-    }
-
-    /// <summary>Stand-in for android.widget.ImageButton.</summary>
-    public class ImageButton : ImageView
-    {
-        public ImageButton(Context context) : base(context)
-        {
-        }
-
-        public ImageButton(Context context, IAttributeSet attrs) : base(context, attrs)
-        {
-        }
     }
 
     /// <summary>Stand-in for android.widget.ProgressBar.</summary>
