@@ -11,7 +11,7 @@ namespace TflApi
     /// <summary>A stop point: station or bus stop area (with children), platform or bus stop.</summary>
     public class Stop
     {
-        public string Id, Name, Type, Crs, Letter, Sms, Towards, Platform;
+        public string Id, Name, Type, Letter, Sms, Towards, Platform;
         /// <summary>The vehicle feed sends "null" as this stop's letter, as TfL's does for some stops.</summary>
         public bool VehicleFeedNoLetter;
         public double Lat, Lon;
@@ -136,7 +136,6 @@ namespace TflApi
                 Type = (string)s["type"] ?? "NaptanPublicBusCoachTram",
                 Lat = (double)s["lat"],
                 Lon = (double)s["lon"],
-                Crs = (string)s["crs"],
                 Letter = (string)s["letter"],
                 Sms = (string)s["sms"],
                 Towards = (string)s["towards"],

@@ -131,7 +131,7 @@ namespace TflApi
             if (Is(0, "Vehicle") && s.Length == 3 && Is(2, "Arrivals"))
                 return s[1].Split(',').SelectMany(v => VehicleArrivals(v.Trim(), now)).ToList();
             if (Is(0, "Journey") && Is(1, "JourneyResults") && s.Length == 5 && Is(3, "to"))
-                return Journeys(Point(s[2]), Point(s[4]), mode, now, path);
+                return Journeys(Point(s[2]), Point(s[4]), mode, now);
             throw new NotFound("No such endpoint: " + path);
         }
 
@@ -164,7 +164,7 @@ namespace TflApi
             return new[] { stop.Type.Contains("Rail") ? "national-rail" : stop.Type.Contains("Metro") ? "tube" : "bus" };
         }
 
-        static object Identifier(Line line) => new { id = line.Id, name = line.Name, uri = "/Line/" + line.Id, type = "Line" };
+        static object Identifier(Line line) => new { id = line.Id, name = line.Name };
 
         object StopPointJson(Stop stop, bool children) => new
         {
@@ -176,13 +176,12 @@ namespace TflApi
             stopType = stop.Type,
             stopLetter = stop.Letter,
             smsCode = stop.Sms,
-            platformName = stop.Platform,
             modes = ModesOf(stop),
             lines = LinesOf(stop).Select(Identifier).ToList(),
             lineModeGroups = LinesOf(stop).GroupBy(x => x.Mode).Select(g => new { modeName = g.Key, lineIdentifier = g.Select(x => x.Id).ToList() }).ToList(),
             additionalProperties = string.IsNullOrEmpty(stop.Towards) ? new object[0] : new object[]
             {
-                new { category = "Direction", key = "Towards", sourceSystemKey = "CountDown", value = stop.Towards }
+                new { category = "Direction", key = "Towards", value = stop.Towards }
             },
             children = children ? stop.Children.Select(x => StopPointJson(x, true)).ToList() : new List<object>()
         };
@@ -197,11 +196,7 @@ namespace TflApi
             stopType = stop.Type,
             towards = stop.Towards,
             modes = ModesOf(stop),
-            lines = LinesOf(stop).Select(Identifier).ToList(),
-            stationId = stop.Parent?.Id,
-            parentId = stop.Parent?.Id,
-            topMostParentId = stop.Top.Id,
-            status = true
+            lines = LinesOf(stop).Select(Identifier).ToList()
         };
 
         object Search(string query) 
@@ -229,7 +224,6 @@ namespace TflApi
             return new
             {
                 id = string.Join("-", route.Line.Id, route.Direction, trip.ServiceDay.ToString("yyyyMMdd"), trip.Number, i),
-                operationType = 1,
                 vehicleId = trip.VehicleId,
                 naptanId = stop.Id,
                 stationName = stop.Name,
@@ -237,8 +231,6 @@ namespace TflApi
                 lineName = route.Line.Name,
                 platformName = vehicleFeed && stop.VehicleFeedNoLetter ? "null" : route.Platforms[i]?.Platform ?? stop.Letter ?? "",
                 direction = route.Direction,
-                bearing = "",
-                destinationNaptanId = route.Destination.Id,
                 destinationName = route.Destination.Name,
                 timestamp = Iso(nowUtc),
                 timeToStation = (int)Math.Round((at - nowUtc).TotalSeconds),
@@ -289,15 +281,7 @@ namespace TflApi
             var stops = new HashSet<Stop>(stop.Children) { stop };
             return Data.StopDisruptions.Where(x => stops.Contains(x.Stop)).SelectMany(x => x.Window.Occurrences(now, now).Select(o => (object)new
             {
-                atcoCode = x.Stop.Id,
-                commonName = x.Stop.Name,
-                stationAtcoCode = x.Stop.Top.Id,
-                type = "Information",
-                appearance = "Overlay",
-                mode = ModesOf(x.Stop)[0],
-                description = x.Description,
-                fromDate = Iso(Utc(o.Item1)),
-                toDate = Iso(Utc(o.Item2))
+                description = x.Description
             })).ToList();
         }
 
@@ -314,19 +298,12 @@ namespace TflApi
                 lineId = line.Id,
                 lineName = line.Name,
                 direction = direction.ToLowerInvariant(),
-                isOutboundOnly = false,
-                mode = line.Mode,
                 lineStrings = routes.Select(r => "[" + LineString(r.Stops, true) + "]").ToList(),
-                stations = routes.SelectMany(r => r.Stops).Distinct().Select(MatchedStop).ToList(),
                 stopPointSequences = routes.Select(r => new
                 {
                     lineId = line.Id,
-                    lineName = line.Name,
                     direction = r.Direction,
                     branchId = r.DirIndex,
-                    nextBranchIds = new int[0],
-                    prevBranchIds = new int[0],
-                    serviceType = "Regular",
                     stopPoint = r.Stops.Select(MatchedStop).ToList()
                 }).ToList(),
                 orderedLineRoutes = routes.Select(r => new
@@ -375,8 +352,7 @@ namespace TflApi
                                 name = TflData.DayTypes[d],
                                 knownJourneys = m.Select(Journey).ToList(),
                                 firstJourney = m.Count > 0 ? Journey(m[0]) : null,
-                                lastJourney = m.Count > 0 ? Journey(m[m.Count - 1]) : null,
-                                periods = new object[0]
+                                lastJourney = m.Count > 0 ? Journey(m[m.Count - 1]) : null
                             }).ToList()
                         }
                     }
@@ -387,75 +363,59 @@ namespace TflApi
 
         List<object> Status(string[] modes, DateTime from, DateTime to, DateTime now)
         {
-            var created = IsoLocal(now.Date);
             return Data.Lines.Where(x => modes.Contains(x.Mode, StringComparer.OrdinalIgnoreCase)).Select(line =>
             {
-                var statuses = Data.StatusesOf(line, from, to).OrderBy(x => x.Item1.Severity).Select((x, i) => (object)new
+                var statuses = Data.StatusesOf(line, from, to).OrderBy(x => x.Item1.Severity).Select(x => (object)new
                 {
-                    id = i,
-                    lineId = line.Id,
                     statusSeverity = x.Item1.Severity,
                     statusSeverityDescription = x.Item1.Description,
-                    reason = x.Item1.Reason,
-                    created = IsoLocal(x.Item2[0].Item1),
-                    validityPeriods = x.Item2.Select(o => new { fromDate = Iso(Utc(o.Item1)), toDate = Iso(Utc(o.Item2)), isNow = o.Item1 <= now && now < o.Item2 }).ToList(),
                     disruption = new
                     {
                         category = x.Item1.Category,
-                        categoryDescription = x.Item1.Category,
-                        description = x.Item1.Reason,
-                        created = IsoLocal(x.Item2[0].Item1),
-                        closureText = x.Item1.Severity <= 5 ? "plannedClosure" : null
+                        description = x.Item1.Reason
                     }
                 }).ToList();
                 if (statuses.Count == 0)
-                    statuses.Add(new { id = 0, lineId = line.Id, statusSeverity = 10, statusSeverityDescription = "Good Service", created, validityPeriods = new object[0] });
+                    statuses.Add(new { statusSeverity = 10, statusSeverityDescription = "Good Service" });
                 return (object)new
                 {
                     id = line.Id,
                     name = line.Name,
                     modeName = line.Mode,
-                    created,
-                    modified = created,
-                    lineStatuses = statuses,
-                    serviceTypes = new[] { new { name = "Regular", uri = "/Line/Route?ids=" + line.Id + "&serviceTypes=Regular" } },
-                    crowding = new { }
+                    lineStatuses = statuses
                 };
             }).ToList();
         }
 
         static int WalkMinutes(double metres) => metres < 20 ? 0 : (int)Math.Ceiling(metres / WalkMetresPerMinute);
 
-        static object Place(string name, double lat, double lon, Stop stop = null) => new
+        static object Place(string name, double lat, double lon) => new
         {
             commonName = name,
-            naptanId = stop?.Id,
-            stopLetter = stop?.Letter,
             lat,
-            lon,
-            placeType = stop == null ? "Point" : "StopPoint"
+            lon
         };
 
         static object Leg(DateTime dep, DateTime arr, object from, object to, string mode, string summary, string detailed,
             string lineString, IEnumerable<object> stopPoints, IEnumerable<object> routeOptions, double distance, bool disrupted) => new
         {
             duration = (int)(arr - dep).TotalMinutes,
-            instruction = new { summary, detailed, steps = new object[0] },
+            instruction = new { summary, detailed },
             departureTime = IsoLocal(dep),
             arrivalTime = IsoLocal(arr),
             departurePoint = from,
             arrivalPoint = to,
-            path = new { lineString, stopPoints = stopPoints.ToList(), elevation = new object[0] },
+            path = new { lineString, stopPoints = stopPoints.ToList() },
             routeOptions = routeOptions.ToList(),
-            mode = new { id = mode, name = mode, type = "Mode" },
+            mode = new { id = mode, name = mode },
             distance = Math.Round(distance),
             isDisrupted = disrupted
         };
 
-        static object Walk(DateTime dep, string fromName, double fromLat, double fromLon, string toName, double toLat, double toLon, Stop fromStop = null, Stop toStop = null)
+        static object Walk(DateTime dep, string fromName, double fromLat, double fromLon, string toName, double toLat, double toLon)
         {
             var metres = TflData.Distance(fromLat, fromLon, toLat, toLon);
-            return Leg(dep, dep.AddMinutes(WalkMinutes(metres)), Place(fromName, fromLat, fromLon, fromStop), Place(toName, toLat, toLon, toStop), "walking",
+            return Leg(dep, dep.AddMinutes(WalkMinutes(metres)), Place(fromName, fromLat, fromLon), Place(toName, toLat, toLon), "walking",
                 "Walk to " + toName, "Walk to " + toName,
                 "[[" + TflData.Num(fromLat) + "," + TflData.Num(fromLon) + "],[" + TflData.Num(toLat) + "," + TflData.Num(toLon) + "]]",
                 new object[0], new object[0], metres, false);
@@ -463,7 +423,7 @@ namespace TflApi
 
         static string Label(Line line) => line.Mode == "bus" ? line.Name + " bus" : line.Mode == "tube" ? line.Name + " line" : line.Name;
 
-        object Journeys(double[] from, double[] to, string mode, DateTime now, string path)
+        object Journeys(double[] from, double[] to, string mode, DateTime now)
         {
             var modes = (mode ?? "").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(x => x.Trim()).ToList();
             var fromName = TflData.Num(from[0]) + ", " + TflData.Num(from[1]);
@@ -499,17 +459,17 @@ namespace TflApi
                 var a = r.Stops[bi];
                 var b = r.Stops[bj];
                 if (WalkMinutes(TflData.Distance(from[0], from[1], a.Lat, a.Lon)) > 0)
-                    legs.Add(Walk(start, fromName, from[0], from[1], a.Name, a.Lat, a.Lon, null, a));
+                    legs.Add(Walk(start, fromName, from[0], from[1], a.Name, a.Lat, a.Lon));
                 var rideStops = r.Stops.Skip(bi).Take(bj - bi + 1).ToList();
                 var rideMetres = rideStops.Zip(rideStops.Skip(1), (x, y) => TflData.Distance(x.Lat, x.Lon, y.Lat, y.Lon)).Sum();
-                legs.Add(Leg(t.At(bi), t.At(bj), Place(a.Name, a.Lat, a.Lon, a), Place(b.Name, b.Lat, b.Lon, b), line.Mode,
+                legs.Add(Leg(t.At(bi), t.At(bj), Place(a.Name, a.Lat, a.Lon), Place(b.Name, b.Lat, b.Lon), line.Mode,
                     Label(line) + " to " + b.Name, Label(line) + " towards " + Short(r.Destination.Name),
                     LineString(rideStops, false),
-                    rideStops.Skip(1).Select(x => (object)new { id = x.Id, name = x.Name, uri = "/StopPoint/" + x.Id, type = "StopPoint" }),
-                    new object[] { new { name = line.Name, directions = new[] { Short(r.Destination.Name) }, lineIdentifier = Identifier(line) } },
+                    rideStops.Skip(1).Select(x => (object)new { id = x.Id, name = x.Name }),
+                    new object[] { new { name = line.Name, lineIdentifier = Identifier(line) } },
                     rideMetres, Data.StatusesOf(line, now, now).Any(x => x.Item1.Severity < 10)));
                 if (WalkMinutes(TflData.Distance(b.Lat, b.Lon, to[0], to[1])) > 0)
-                    legs.Add(Walk(t.At(bj), b.Name, b.Lat, b.Lon, toName, to[0], to[1], b, null));
+                    legs.Add(Walk(t.At(bj), b.Name, b.Lat, b.Lon, toName, to[0], to[1]));
                 journeys.Add((start, finish, legs));
             }
             if (journeys.Count == 0)
@@ -525,12 +485,7 @@ namespace TflApi
                     duration = (int)(x.end - x.start).TotalMinutes,
                     arrivalDateTime = IsoLocal(x.end),
                     legs = x.legs
-                }).ToList(),
-                lines = new object[0],
-                stopMessages = new object[0],
-                recommendedMaxAgeMinutes = 1,
-                searchCriteria = new { dateTime = IsoLocal(now), dateTimeType = "Departing" },
-                journeyVector = new { from = TflData.Num(from[0]) + "," + TflData.Num(from[1]), to = TflData.Num(to[0]) + "," + TflData.Num(to[1]), via = "", uri = path }
+                }).ToList()
             };
         }
     }
