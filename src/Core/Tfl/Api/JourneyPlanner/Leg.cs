@@ -11,6 +11,8 @@ namespace BusArrivals.Core.Tfl.Api.JourneyPlanner
     {
         public DateTime DepartureTime { get; set; }
 
+        public DateTime ArrivalTime { get; set; }
+
         public int Duration { get; set; }
 
         public double Distance { get; set; }
