@@ -30,8 +30,6 @@ namespace Android.App
         /// <summary>Posts work to the UI loop (runs nowhere once stopped).</summary>
         public static void Post(Action action) => Loop?.Post(_ => action(), null);
 
-        public static void PostDelayed(Action action, long ms) => Loop?.PostDelayed(action, ms);
-
         public static void Reset()
         {
             Loop = null;
@@ -48,7 +46,5 @@ namespace Android.App
             Content.Res.Resources.Reset();
             Application.ResetStatics();
         }
-
-        public static string FilesDir => Path.Combine(DataDir, "files");
     }
 }

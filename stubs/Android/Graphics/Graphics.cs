@@ -15,22 +15,10 @@ namespace Android.Graphics
             _argb = argb;
         }
 
-        public Color(int r, int g, int b) : this(r, g, b, 255)
-        {
-        }
-
         public Color(int r, int g, int b, int a)
         {
             _argb = (a & 0xff) << 24 | (r & 0xff) << 16 | (g & 0xff) << 8 | (b & 0xff);
         }
-
-        public byte A => (byte)(_argb >> 24);
-
-        public byte R => (byte)(_argb >> 16);
-
-        public byte G => (byte)(_argb >> 8);
-
-        public byte B => (byte)_argb;
 
         public int ToArgb() => _argb;
 
@@ -47,12 +35,6 @@ namespace Android.Graphics
         public static Color DarkGray => new Color(unchecked((int)0xff444444));
 
         public static Color Red => new Color(unchecked((int)0xffff0000));
-
-        public static Color Green => new Color(unchecked((int)0xff00ff00));
-
-        public static Color Blue => new Color(unchecked((int)0xff0000ff));
-
-        public static Color Transparent => new Color(0);
 
         /// <summary>Parses #RGB, #ARGB, #RRGGBB and #AARRGGBB.</summary>
         public static Color ParseColor(string text)
@@ -96,8 +78,6 @@ namespace Android.Graphics
 
         internal string Source { get; }
 
-        public static Bitmap CreateBitmap(int width, int height, Config config) => new Bitmap(width, height, null);
-
         public Bitmap Copy(Config config, bool isMutable)
         {
             var copy = new Bitmap(Width, Height, Source);
@@ -131,12 +111,6 @@ namespace Android.Graphics
         }
 
         public void DrawText(string text, float x, float y, Paint paint) => _bitmap?.Drawn.Add(text);
-
-        public void DrawBitmap(Bitmap bitmap, float left, float top, Paint paint) => _bitmap?.Drawn.AddRange(bitmap.Drawn);
-
-        public int Width => _bitmap?.Width ?? 0;
-
-        public int Height => _bitmap?.Height ?? 0;
     }
 
     /// <summary>Stand-in for android.graphics.Paint.</summary>
@@ -146,21 +120,11 @@ namespace Android.Graphics
         {
         }
 
-        public Paint(PaintFlags flags)
-        {
-        }
-
         public Color Color { get; set; }
 
         public float TextSize { get; set; }
 
         public Align TextAlign { get; set; }
-
-        public bool AntiAlias { get; set; }
-
-        public Typeface SetTypeface(Typeface typeface) => typeface;
-
-        public float MeasureText(string text) => (text?.Length ?? 0) * TextSize * 0.6f;
 
         /// <summary>Stand-in of the text alignments.</summary>
         public enum Align
@@ -171,21 +135,12 @@ namespace Android.Graphics
         }
     }
 
-    /// <summary>Stand-in of Paint's flags.</summary>
-    [Flags]
-    public enum PaintFlags
-    {
-        AntiAlias = 1
-    }
-
     /// <summary>Stand-in for android.graphics.Typeface.</summary>
     public class Typeface : Java.Lang.Object
     {
         public static readonly Typeface Default = new Typeface();
 
         public static readonly Typeface DefaultBold = new Typeface();
-
-        public static Typeface Create(Typeface family, TypefaceStyle style) => new Typeface();
     }
 
     /// <summary>Stand-in of the typeface styles.</summary>
@@ -228,10 +183,6 @@ namespace Android.Graphics.Drawables
             Name = bitmap?.ToString();
         }
 
-        public BitmapDrawable(Bitmap bitmap) : this(null, bitmap)
-        {
-        }
-
         public Bitmap Bitmap { get; }
     }
 
@@ -245,10 +196,7 @@ namespace Android.Graphics.Drawables
     {
         public ColorDrawable(Color color)
         {
-            Color = color;
             Name = color.ToString();
         }
-
-        public Color Color { get; }
     }
 }

@@ -8,11 +8,6 @@ namespace Java.Lang
     /// <summary>Stand-in base of every Java-bound object.</summary>
     public class Object : IDisposable
     {
-        static long _nextHandle;
-        IntPtr _handle = new IntPtr(System.Threading.Interlocked.Increment(ref _nextHandle));
-
-        public IntPtr Handle => _handle;
-
         public void Dispose()
         {
             Dispose(true);
@@ -22,20 +17,13 @@ namespace Java.Lang
         {
         }
 
-        public virtual string ToString(string format) => ToString();
-
         public static implicit operator Object(string value) => value == null ? null : new String(value);
-
-        public static explicit operator string(Object value) => value?.ToString();
-
-        public static implicit operator Object(int value) => new Integer(value);
     }
 
     /// <summary>Stand-in for java.lang.CharSequence.</summary>
     public interface ICharSequence : IEnumerable<char>
     {
         int Length();
-        char CharAt(int index);
         string ToString();
     }
 
@@ -51,8 +39,6 @@ namespace Java.Lang
 
         public int Length() => _value.Length;
 
-        public char CharAt(int index) => _value[index];
-
         public IEnumerator<char> GetEnumerator() => _value.GetEnumerator();
 
         IEnumerator IEnumerable.GetEnumerator() => _value.GetEnumerator();
@@ -64,30 +50,9 @@ namespace Java.Lang
         public override int GetHashCode() => _value.GetHashCode();
     }
 
-    /// <summary>Stand-in for java.lang.Integer.</summary>
-    public class Integer : Object
-    {
-        public Integer(int value)
-        {
-            IntValue = value;
-        }
-
-        public int IntValue { get; }
-
-        public override string ToString() => IntValue.ToString();
-
-        public override bool Equals(object obj) => obj is Integer i && i.IntValue == IntValue;
-
-        public override int GetHashCode() => IntValue;
-    }
-
     /// <summary>Stand-in for java.lang.Exception.</summary>
     public class Exception : System.Exception
     {
-        public Exception()
-        {
-        }
-
         public Exception(string message) : base(message)
         {
         }

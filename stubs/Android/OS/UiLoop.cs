@@ -34,23 +34,11 @@ namespace Android.OS
             _thread.Start();
         }
 
-        public Thread Thread => _thread;
-
         public bool IsCurrent => Thread.CurrentThread == _thread;
 
         long Now => _clock.ElapsedMilliseconds;
 
         public override void Post(SendOrPostCallback d, object state) => Enqueue(d, state, 0, null);
-
-        public void PostDelayed(Action action, long delayMs, object token = null) => Enqueue(_ => action(), null, Math.Max(0, delayMs), token);
-
-        public void RemoveToken(object token)
-        {
-            lock (_lock)
-            {
-                _queue.RemoveAll(i => i.Token != null && ReferenceEquals(i.Token, token));
-            }
-        }
 
         void Enqueue(SendOrPostCallback d, object state, long delay, object token)
         {

@@ -26,33 +26,13 @@ namespace Android.Runtime
             Name = name;
         }
 
-        public RegisterAttribute(string name, string signature, string connector) : this(name)
-        {
-        }
-
         public string Name { get; }
-
-        public bool DoNotGenerateAcw { get; set; }
-    }
-
-    /// <summary>Stand-in of the JNI handle ownership enum.</summary>
-    public enum JniHandleOwnership
-    {
-        DoNotTransfer = 0,
-        TransferLocalRef = 1,
-        TransferGlobalRef = 2
     }
 
     /// <summary>Stand-in of Xamarin's IJavaObject.</summary>
     public interface IJavaObject : IDisposable
     {
         IntPtr Handle { get; }
-    }
-
-    /// <summary>Stand-in of Xamarin's cast helpers: a plain managed cast.</summary>
-    public static class Extensions
-    {
-        public static T JavaCast<T>(this Java.Lang.Object instance) where T : class => instance as T;
     }
 }
 

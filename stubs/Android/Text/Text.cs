@@ -43,17 +43,9 @@ namespace Android.Text
             return this;
         }
 
-        public SpannableStringBuilder Append(Java.Lang.ICharSequence text)
-        {
-            _text.Append(text?.ToString());
-            return this;
-        }
-
         public void SetSpan(Java.Lang.Object what, int start, int end, SpanTypes flags) => _spans.Add(what);
 
         public int Length() => _text.Length;
-
-        public char CharAt(int index) => _text[index];
 
         public IEnumerator<char> GetEnumerator() => _text.ToString().GetEnumerator();
 
@@ -112,17 +104,6 @@ namespace Android.Text
         public int BeforeCount { get; }
 
         public int AfterCount { get; }
-    }
-
-    /// <summary>Stand-in of EditText.AfterTextChanged's arguments.</summary>
-    public class AfterTextChangedEventArgs : EventArgs
-    {
-        public AfterTextChangedEventArgs(IEditable editable)
-        {
-            Editable = editable;
-        }
-
-        public IEditable Editable { get; }
     }
 
     /// <summary>Stand-in for android.text.Html: tags dropped, entities decoded.</summary>

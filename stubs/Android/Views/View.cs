@@ -66,43 +66,17 @@ namespace Android.Views
 
         public int PaddingBottom { get; private set; }
 
-        public float Alpha { get; set; } = 1;
-
         public float TranslationY { get; set; }
-
-        public virtual int Width { get; internal set; } = 1080;
 
         public virtual int Height { get; internal set; } = 1920;
 
         public virtual int Top { get; internal set; }
 
-        public int Bottom => Top + Height;
-
-        public virtual bool Clickable { get; set; }
-
-        public bool Focusable { get; set; }
-
         /// <summary>Set by a layout's android:clickable="false": a finger's tap on it reaches its parent.</summary>
         internal bool PassesTouch { get; private set; }
 
-        public View RootView
-        {
-            get
-            {
-                var v = this;
-                while (v.Parent is View p)
-                {
-                    v = p;
-                }
-                return v;
-            }
-        }
-
         /// <summary>What the host prints for a view kind it does not know; null prints nothing more.</summary>
         public virtual string StandInState => null;
-
-        /// <summary>The click listener (Click += sets it, as Xamarin's event does).</summary>
-        public void SetOnClickListener(IOnClickListener listener) => _clickListener = listener;
 
         public event EventHandler Click
         {
@@ -151,19 +125,6 @@ namespace Android.Views
 
         internal virtual View FindViewTraversal(int id) => id == Id && id != 0 ? this : null;
 
-        /// <summary>Runs the action on the UI loop.</summary>
-        public bool Post(Action action)
-        {
-            App.StandIn.Post(action);
-            return true;
-        }
-
-        public bool PostDelayed(Action action, long delayMillis)
-        {
-            App.StandIn.PostDelayed(action, delayMillis);
-            return true;
-        }
-
         /// <summary>Reads the layout XML attributes this view keeps.</summary>
         internal virtual void ApplyAttributes(IAttributeSet attrs)
         {
@@ -177,14 +138,6 @@ namespace Android.Views
                 Enabled = false;
             }
             PassesTouch = attrs.GetAttributeValue(null, "clickable") == "false";
-        }
-
-        public void RequestFocus()
-        {
-        }
-
-        public void Invalidate()
-        {
         }
 
         public void RequestLayout()
@@ -306,10 +259,6 @@ namespace Android.Views
                 Height = height;
             }
 
-            public LayoutParams(LayoutParams source) : this(source?.Width ?? MatchParent, source?.Height ?? WrapContent)
-            {
-            }
-
             public int Width { get; set; }
 
             public int Height { get; set; }
@@ -322,25 +271,9 @@ namespace Android.Views
             {
             }
 
-            public MarginLayoutParams(LayoutParams source) : base(source)
-            {
-            }
-
             public int LeftMargin { get; set; }
 
-            public int TopMargin { get; set; }
-
             public int RightMargin { get; set; }
-
-            public int BottomMargin { get; set; }
-
-            public void SetMargins(int left, int top, int right, int bottom)
-            {
-                LeftMargin = left;
-                TopMargin = top;
-                RightMargin = right;
-                BottomMargin = bottom;
-            }
         }
     }
 }

@@ -31,16 +31,6 @@ namespace Android.Widget
         public FrameLayout(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
         {
         }
-
-        /// <summary>Stand-in for FrameLayout.LayoutParams.</summary>
-        public new class LayoutParams : MarginLayoutParams
-        {
-            public LayoutParams(int width, int height) : base(width, height)
-            {
-            }
-
-            public GravityFlags Gravity { get; set; }
-        }
     }
 
     /// <summary>Stand-in for android.widget.LinearLayout.</summary>
@@ -77,14 +67,7 @@ namespace Android.Widget
             {
             }
 
-            public LayoutParams(int width, int height, float weight) : base(width, height)
-            {
-                Weight = weight;
-            }
-
             public GravityFlags Gravity { get; set; }
-
-            public float Weight { get; set; }
         }
     }
 
@@ -126,8 +109,6 @@ namespace Android.Widget
         {
         }
 
-        public void SetText(string text) => Text = text;
-
         internal override void ApplyAttributes(IAttributeSet attrs)
         {
             base.ApplyAttributes(attrs);
@@ -138,8 +119,6 @@ namespace Android.Widget
             }
             Hint = Content.Res.Resources.Resolve(attrs.GetAttributeValue(null, "hint"));
         }
-
-        public void SetText(int resid) => Text = Context?.GetString(resid) ?? Content.Res.Resources.Instance.GetString(resid);
 
         public string Hint { get; set; }
 
@@ -166,8 +145,6 @@ namespace Android.Widget
         internal Drawable[] CompoundDrawables { get; private set; } = new Drawable[4];
 
         public void SetCompoundDrawablesRelativeWithIntrinsicBounds(Drawable start, Drawable top, Drawable end, Drawable bottom) => CompoundDrawables = new[] { start, top, end, bottom };
-
-        public void Append(string text) => TextFormatted = new Java.Lang.String(Text + text);
     }
 
     /// <summary>Stand-in for android.widget.EditText: typed text passes its filters.</summary>
@@ -191,14 +168,11 @@ namespace Android.Widget
 
         public event EventHandler<TextChangedEventArgs> TextChanged;
 
-        public event EventHandler<AfterTextChangedEventArgs> AfterTextChanged;
-
         internal override void OnTextSet(string before)
         {
             if (before != Text)
             {
                 TextChanged?.Invoke(this, new TextChangedEventArgs(TextFormatted, 0, before.Length, Text.Length));
-                AfterTextChanged?.Invoke(this, new AfterTextChangedEventArgs(null));
             }
         }
 
@@ -330,8 +304,6 @@ namespace Android.Widget
         public void SetImageDrawable(Drawable drawable) => Drawable = drawable;
 
         public void SetImageResource(int resId) => Drawable = Drawable.FromId(resId);
-
-        public void SetImageBitmap(Bitmap bitmap) => Drawable = new BitmapDrawable(bitmap);
     }
 
     /// <summary>Stand-in for android.widget.ProgressBar.</summary>
@@ -350,8 +322,6 @@ namespace Android.Widget
         }
 
         public bool Indeterminate { get; set; }
-
-        public int Progress { get; set; }
     }
 }
 
