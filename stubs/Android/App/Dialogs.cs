@@ -392,8 +392,6 @@ namespace Android.Widget
 
         public static Toast MakeText(Context context, string text, ToastLength duration) => new Toast(text);
 
-        public static Toast MakeText(Context context, int resId, ToastLength duration) => new Toast(Content.Res.Resources.Instance.GetString(resId));
-
         public void Show() => App.StandIn.LastToast = _text;
     }
 }

@@ -17,12 +17,6 @@ namespace Android.Content
 
         public virtual Res.AssetManager Assets => Res.AssetManager.Instance;
 
-        public virtual Context ApplicationContext => Application.Context ?? this;
-
-        public virtual string PackageName => Res.Resources.PackageName;
-
-        public string GetString(int resId) => Resources.GetString(resId);
-
         public virtual ISharedPreferences GetSharedPreferences(string name, FileCreationMode mode)
         {
             lock (StandIn.Prefs)
@@ -60,8 +54,6 @@ namespace Android.Content
     {
         public const string ActionView = "android.intent.action.VIEW";
 
-        readonly Dictionary<string, object> _extras = new Dictionary<string, object>();
-
         public Intent(Context context, Type type)
         {
             ComponentType = type;
@@ -78,14 +70,6 @@ namespace Android.Content
         public string Action { get; }
 
         public Net.Uri Data { get; }
-
-        public Intent PutExtra(string name, string value)
-        {
-            _extras[name] = value;
-            return this;
-        }
-
-        public string GetStringExtra(string name) => _extras.TryGetValue(name, out var v) ? v as string : null;
     }
 
     /// <summary>Stand-in for android.content.SharedPreferences.</summary>
@@ -96,9 +80,6 @@ namespace Android.Content
         int GetInt(string key, int defValue);
         long GetLong(string key, long defValue);
         bool GetBoolean(string key, bool defValue);
-        float GetFloat(string key, float defValue);
-        bool Contains(string key);
-        IDictionary<string, object> All { get; }
     }
 
     /// <summary>Stand-in for android.content.SharedPreferences.Editor.</summary>
@@ -108,9 +89,6 @@ namespace Android.Content
         ISharedPreferencesEditor PutInt(string key, int value);
         ISharedPreferencesEditor PutLong(string key, long value);
         ISharedPreferencesEditor PutBoolean(string key, bool value);
-        ISharedPreferencesEditor PutFloat(string key, float value);
-        ISharedPreferencesEditor Remove(string key);
-        ISharedPreferencesEditor Clear();
         bool Commit();
         void Apply();
     }
@@ -143,11 +121,6 @@ namespace Android.Content
             }
         }
 
-        public IDictionary<string, object> All
-        {
-            get { lock (_values) return new Dictionary<string, object>(_values); }
-        }
-
         T Get<T>(string key, T defValue)
         {
             lock (_values)
@@ -163,13 +136,6 @@ namespace Android.Content
         public long GetLong(string key, long defValue) => Get(key, defValue);
 
         public bool GetBoolean(string key, bool defValue) => Get(key, defValue);
-
-        public float GetFloat(string key, float defValue) => Get(key, defValue);
-
-        public bool Contains(string key)
-        {
-            lock (_values) return _values.ContainsKey(key);
-        }
 
         public ISharedPreferencesEditor Edit() => new Editor(this);
 
@@ -235,18 +201,10 @@ namespace Android.Content
 
             public ISharedPreferencesEditor PutBoolean(string key, bool value) => Put(key, value);
 
-            public ISharedPreferencesEditor PutFloat(string key, float value) => Put(key, value);
-
             public ISharedPreferencesEditor Remove(string key)
             {
                 _changes.Remove(key);
                 _removed.Add(key);
-                return this;
-            }
-
-            public ISharedPreferencesEditor Clear()
-            {
-                _clear = true;
                 return this;
             }
 

@@ -16,8 +16,6 @@ namespace Android.Content.Res
         static Dictionary<int, Tuple<string, string>> _names;
         static Dictionary<string, int> _ids;
         static Dictionary<string, string> _values;
-        static string _package;
-
         public static Resources Instance => _instance ?? (_instance = new Resources());
 
         internal static void Reset()
@@ -26,20 +24,6 @@ namespace Android.Content.Res
             _names = null;
             _ids = null;
             _values = null;
-            _package = null;
-        }
-
-        internal static string PackageName
-        {
-            get
-            {
-                if (_package == null)
-                {
-                    var path = new[] { "AndroidManifest.xml", "Properties/AndroidManifest.xml" }.Select(p => Path.Combine(StandIn.AppDir ?? ".", p)).FirstOrDefault(File.Exists);
-                    _package = path == null ? "app" : (string)XDocument.Load(path).Root.Attribute("package") ?? "app";
-                }
-                return _package;
-            }
         }
 
         public Util.DisplayMetrics DisplayMetrics { get; } = new Util.DisplayMetrics();
@@ -161,20 +145,12 @@ namespace Android.Content.Res
             return v != null && v != text ? Resolve(v) : v ?? text;
         }
 
-        public string GetString(int id)
-        {
-            var n = NameOf(id);
-            return n == null ? null : Resolve(Value("string", n.Item2) ?? n.Item2);
-        }
-
         internal static int ColorValue(int id)
         {
             var n = NameOf(id);
             var text = n == null ? null : Resolve(Value("color", n.Item2));
             return text == null ? 0 : Graphics.Color.ParseColor(text).ToArgb();
         }
-
-        public int GetColor(int id) => ColorValue(id);
     }
 
     /// <summary>Stand-in for android.content.res.AssetManager: reads the app's Assets folder.</summary>
@@ -183,12 +159,6 @@ namespace Android.Content.Res
         public static AssetManager Instance { get; } = new AssetManager();
 
         public Stream Open(string fileName) => File.OpenRead(Path.Combine(StandIn.AppDir ?? ".", "Assets", fileName));
-
-        public string[] List(string path)
-        {
-            var dir = Path.Combine(StandIn.AppDir ?? ".", "Assets", path);
-            return Directory.Exists(dir) ? Directory.GetFiles(dir).Select(Path.GetFileName).ToArray() : new string[0];
-        }
     }
 }
 

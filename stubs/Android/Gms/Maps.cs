@@ -278,16 +278,6 @@ namespace Android.Gms.Maps
                 ?? new TextView(_context) { Text = marker.Title + (marker.Snippet == null ? "" : "\n" + marker.Snippet) };
         }
 
-        internal void RemoveMarker(Marker marker)
-        {
-            _markers.Remove(marker);
-            if (_infoWindowMarker == marker)
-            {
-                _infoWindowMarker = null;
-                StandInInfoWindowView = null;
-            }
-        }
-
         /// <summary>The open info window's view, null when none is open (for the host).</summary>
         public View StandInInfoWindowView { get; private set; }
 

@@ -204,8 +204,6 @@ namespace Android.Gms.Maps.Model
 
         /// <summary>Opens this marker's info window, asking the map's adapter for its view again.</summary>
         public void ShowInfoWindow() => _map.ShowInfoWindow(this);
-
-        public void Remove() => _map.RemoveMarker(this);
     }
 
     /// <summary>Stand-in for com.google.android.gms.maps.model.PolylineOptions.</summary>

@@ -32,8 +32,6 @@ namespace Android.Support.V4.App
 
         public bool IsAdded { get; internal set; }
 
-        public bool IsVisible => IsAdded && View != null;
-
         public bool HasOptionsMenu { get; set; }
 
         public View View { get; internal set; }
@@ -48,13 +46,7 @@ namespace Android.Support.V4.App
 
         public LayoutInflater LayoutInflater => Activity?.LayoutInflater;
 
-        public string Tag => FragmentTag;
-
         public int Id => ContainerId;
-
-        public void SetHasOptionsMenu(bool hasMenu) => HasOptionsMenu = hasMenu;
-
-        public string GetString(int resId) => global::Android.Content.Res.Resources.Instance.GetString(resId);
 
         public virtual void OnCreate(Bundle savedInstanceState)
         {
@@ -282,10 +274,6 @@ namespace Android.Support.V4.App
 
         public FragmentTransaction BeginTransaction() => new FragmentTransaction(this);
 
-        public Fragment FindFragmentById(int id) => Added.LastOrDefault(f => f.ContainerId == id);
-
-        public Fragment FindFragmentByTag(string tag) => Added.LastOrDefault(f => f.FragmentTag == tag);
-
         public IList<Fragment> Fragments => Added.ToList();
 
         public const int PopBackStackInclusive = 1;
@@ -317,8 +305,6 @@ namespace Android.Support.V4.App
             Changed();
             return true;
         }
-
-        public bool ExecutePendingTransactions() => true;
 
         internal void PushBackStack(FragmentTransaction t) => _backStack.Add(t);
 
@@ -482,8 +468,6 @@ namespace Android.Support.V4.App
             global::Android.App.StandIn.Post(Execute);
             return 0;
         }
-
-        public int CommitAllowingStateLoss() => Commit();
 
         void Execute()
         {

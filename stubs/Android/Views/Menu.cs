@@ -13,10 +13,7 @@ namespace Android.Views
     public interface IMenu
     {
         IMenuItem FindItem(int id);
-        IMenuItem Add(int groupId, int itemId, int order, string title);
         void Clear();
-        int Size();
-        IMenuItem GetItem(int index);
     }
 
     /// <summary>Stand-in for android.view.MenuItem.</summary>
@@ -28,7 +25,6 @@ namespace Android.Views
         View ActionView { get; }
         IMenuItem SetIcon(int iconRes);
         IMenuItem SetVisible(bool visible);
-        IMenuItem SetTitle(string title);
         bool ExpandActionView();
     }
 
@@ -44,13 +40,6 @@ namespace Android.Views
 
         public IMenuItem FindItem(int id) => Items.FirstOrDefault(i => i.ItemId == id);
 
-        public IMenuItem Add(int groupId, int itemId, int order, string title)
-        {
-            var item = new MenuItem(itemId, title);
-            Items.Add(item);
-            return item;
-        }
-
         internal MenuItem Add(MenuItem item)
         {
             Items.Add(item);
@@ -58,10 +47,6 @@ namespace Android.Views
         }
 
         public void Clear() => Items.Clear();
-
-        public int Size() => Items.Count;
-
-        public IMenuItem GetItem(int index) => Items[index];
     }
 
     internal sealed class MenuItem : Java.Lang.Object, IMenuItem
@@ -97,12 +82,6 @@ namespace Android.Views
         public IMenuItem SetVisible(bool visible)
         {
             IsVisible = visible;
-            return this;
-        }
-
-        public IMenuItem SetTitle(string title)
-        {
-            TitleFormatted = title;
             return this;
         }
 
