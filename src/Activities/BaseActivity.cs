@@ -64,7 +64,7 @@ namespace BusArrivals.Activities
                     ShowScreen(new NearbyPlacesFragment());
                     return true;
                 case Resource.Id.nav_line_status:
-                    ShowScreen(new LineStatusFragment());
+                    ShowScreen(new LineStatusFragment(), Resource.Id.container);
                     return true;
                 case Resource.Id.nav_journey_planner:
                     StartActivity(new Intent(this, typeof(SearchActivity)));
@@ -79,7 +79,8 @@ namespace BusArrivals.Activities
         /// <summary>
         /// Clears the back stack, as a navigation drawer does, and shows the screen in place of
         /// every other one, in the container where it opens its own screens (the search screen
-        /// opens stops in content_frame, the others in FragmentContainer).
+        /// opens stops in content_frame, line status opens lines in container, the others use
+        /// FragmentContainer).
         /// </summary>
         private void ShowScreen(Fragment fragment, int containerId = Resource.Id.FragmentContainer)
         {

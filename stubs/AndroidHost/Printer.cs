@@ -1,4 +1,4 @@
-// Stand-in host program: prints the screen (toolbar, visible views with their state, dialog, toast).
+// Stand-in host program: prints the screen (toolbar, visible views with their state, dialog, and a toast once).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -109,6 +109,7 @@ namespace AndroidHost
             if (StandIn.LastToast != null)
             {
                 sb.Append("toast: ").AppendLine(StandIn.LastToast);
+                StandIn.LastToast = null;
             }
         }
 

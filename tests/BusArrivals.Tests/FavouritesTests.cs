@@ -59,7 +59,9 @@ namespace BusArrivals.Tests
                 Assert.Equal("Lambeth Palace", FavouritesManager.GetItems()[1].FriendlyName);
                 app.Do("swipe recyclerView 1 left");
                 app.Do("type Lambeth Palace " + new string('x', 70));
-                Assert.Contains("firstline TextView \"" + new string('x', 60) + "\"", app.Do("button OK"));
+                var renamed = app.Do("button OK");
+                Assert.Contains("firstline TextView \"" + new string('x', 60) + "\"", renamed);
+                Assert.DoesNotContain("toast:", renamed);
                 Assert.Equal(new string('x', 60), FavouritesManager.GetItems()[1].FriendlyName);
 
                 app.Do("menu action_delete");

@@ -32,6 +32,8 @@ namespace BusArrivals.Tests
                 app.Do("select spinnerStatusDate 1");
                 var weekend = Until(app, "Planned Closure");
                 Assert.True(Row(weekend, "Bakerloo") < Row(weekend, "Jubilee"));
+                app.Do("refresh swipe_refresh_layout");
+                Assert.Contains("Planned Closure", Until(app, "Planned Closure"));
 
                 var tuesday = DateTime.Now.Date.AddDays(1 + ((int)DayOfWeek.Tuesday - (int)DateTime.Now.AddDays(1).DayOfWeek + 7) % 7);
                 app.Do("wait 600");
@@ -51,6 +53,7 @@ namespace BusArrivals.Tests
                 var line = app.Do("tap expandableListView 1");
                 Assert.Contains("title: Victoria", line);
                 Assert.Contains("Pimlico Underground Station", Until(app, "Pimlico"));
+                Assert.Contains("title: Status", app.Do("back"));
             }
         }
 

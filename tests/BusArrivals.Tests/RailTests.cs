@@ -14,10 +14,10 @@ namespace BusArrivals.Tests
         const string Vauxhall = "London Waterloo|Vauxhall|Clapham Junction|Wimbledon";
 
         /// <summary>Lets time pass until the screen shows the text (network answers come off the UI loop).</summary>
-        static string WaitFor(AppSession app, string text, bool gone = false)
+        static string WaitFor(AppSession app, string text, bool gone = false, string shown = null)
         {
             var clock = Stopwatch.StartNew();
-            var screen = app.Screen();
+            var screen = shown ?? app.Screen();
             while (screen.Contains(text) == gone && clock.ElapsedMilliseconds < 15000)
                 screen = app.Do("wait 100");
             Assert.NotEqual(gone, screen.Contains(text));
@@ -112,8 +112,7 @@ namespace BusArrivals.Tests
                 FavouritesManager.AddCachedStopPoint(new CachedStopPoint { NaptanId = "910GNOWHERE", CommonName = "Nowhere Rail Station", StopType = "NaptanRailStation", Lines = "" });
                 app.Do("menu nav_search");
                 app.Do("menu nav_favourites");
-                app.Do("tap recyclerView 0");
-                WaitFor(app, "toast: Could not get info for the selected station");
+                WaitFor(app, "toast: Could not get info for the selected station", shown: app.Do("tap recyclerView 0"));
 
                 var url = Environment.GetEnvironmentVariable("DARWIN_LDB_URL");
                 Environment.SetEnvironmentVariable("DARWIN_LDB_URL", "http://127.0.0.1:9/OpenLDBWS/ldb11.asmx");
@@ -123,8 +122,7 @@ namespace BusArrivals.Tests
                     app.Do("menu Search");
                     app.Do("type action_search vauxhall");
                     WaitFor(app, "\"Vauxhall Rail Station\"");
-                    app.Do("tap recList 0");
-                    WaitFor(app, "toast: An error happened. Retry again.");
+                    WaitFor(app, "toast: An error happened. Retry again.", shown: app.Do("tap recList 0"));
                 }
                 finally
                 {

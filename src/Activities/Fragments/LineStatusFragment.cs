@@ -101,16 +101,14 @@ namespace BusArrivals.Activities.Fragments
 
             if (e.Position == 0)
             {
-                // "Now" and "Weekend" clear StartDate and EndDate, so a pull-to-refresh after them
-                // always fetches current status, not the weekend range. Only the values stored in
-                // these fields get passed to the refresh.
+                // "Now" clears StartDate and EndDate; "Weekend" and "Date" keep the range they
+                // fetch there. Only the values stored in these fields get passed to the refresh.
                 StartDate = EndDate = null;
                 cts = new CancellationTokenSource();
                 await FetchItems(cts.Token);
             }
             else if (e.Position == 1)
             {
-                StartDate = EndDate = null;
                 cts = new CancellationTokenSource();
 
                 // DayOfWeek counts Sunday as 0 through Saturday as 6, so 6 - day lands on the
@@ -119,8 +117,10 @@ namespace BusArrivals.Activities.Fragments
                 // after it.
                 var currentDayOfWeek = (int)DateTime.Now.DayOfWeek;
                 var sundayDate = DateTime.Now.AddDays(6 - currentDayOfWeek).Date;
+                StartDate = sundayDate;
+                EndDate = sundayDate.AddDays(1);
 
-                await FetchItems(cts.Token, sundayDate, sundayDate.AddDays(1));
+                await FetchItems(cts.Token, StartDate, EndDate);
             }
             else if (e.Position == 2)
             {
@@ -145,7 +145,9 @@ namespace BusArrivals.Activities.Fragments
             }
 
             cts = new CancellationTokenSource();
-            await FetchItems(cts.Token, e.Date, e.Date.AddDays(1));
+            StartDate = e.Date;
+            EndDate = e.Date.AddDays(1);
+            await FetchItems(cts.Token, StartDate, EndDate);
         }
 
         private void SearchView_QueryTextChange(object sender, SearchView.QueryTextChangeEventArgs e)
