@@ -27,11 +27,18 @@ namespace BusArrivals
 		protected override void OnCreate ( Bundle savedInstanceState )
 		{
 			// The handler is attached to a static event, so it applies to tasks started anywhere
-			// in the process.
+			// in the process; OnDestroy detaches it.
 			TaskScheduler.UnobservedTaskException += TaskScheduler_UnobservedTaskException;
 			AppDomain.CurrentDomain.UnhandledException += CurrentDomain_UnhandledException;
 			base.OnCreate ( savedInstanceState );
 			Components.AppRater.AppLaunched ( this );
+		}
+
+		protected override void OnDestroy ()
+		{
+			TaskScheduler.UnobservedTaskException -= TaskScheduler_UnobservedTaskException;
+			AppDomain.CurrentDomain.UnhandledException -= CurrentDomain_UnhandledException;
+			base.OnDestroy ();
 		}
 
 		void TaskScheduler_UnobservedTaskException ( object sender, UnobservedTaskExceptionEventArgs e )

@@ -32,6 +32,7 @@ namespace BusArrivals.Tests
                 app.Do("select spinnerStatusDate 1");
                 var weekend = Until(app, "Planned Closure");
                 Assert.True(Row(weekend, "Bakerloo") < Row(weekend, "Jubilee"));
+                Assert.Contains("Reduced Service", weekend);
                 app.Do("refresh swipe_refresh_layout");
                 Assert.Contains("Planned Closure", Until(app, "Planned Closure"));
 

@@ -13,9 +13,9 @@ namespace BusArrivals.Tests
     public class SearchTests
     {
         /// <summary>Lets time pass until the screen shows the text (the server answers on its own time).</summary>
-        static string WaitFor(AppSession app, string text)
+        static string WaitFor(AppSession app, string text, string shown = null)
         {
-            var screen = app.Screen();
+            var screen = shown ?? app.Screen();
             for (var i = 0; i < 30 && !screen.Contains(text); i++)
             {
                 screen = app.Do("wait 200");
@@ -79,6 +79,19 @@ namespace BusArrivals.Tests
             {
                 app.Do("menu nav_search");
                 Assert.Contains("title: Search Places", app.Do("fragment SearchPlacesFragment_Old content_frame"));
+                app.Do("type action_search tenison");
+                WaitFor(app, "text1 TextView \"Waterloo Station / Tenison Way\"");
+                var url = Environment.GetEnvironmentVariable("TFL_API_URL");
+                Environment.SetEnvironmentVariable("TFL_API_URL", "http://127.0.0.1:9");
+                try
+                {
+                    Assert.DoesNotContain("progressBar", WaitFor(app, "toast: An error happened", app.Do("tap lvSuggestions 0")));
+                    Assert.DoesNotContain("progressBar", WaitFor(app, "toast: An error happened", app.Do("type action_search tenison way")));
+                }
+                finally
+                {
+                    Environment.SetEnvironmentVariable("TFL_API_URL", url);
+                }
                 app.Do("type action_search tenison");
                 WaitFor(app, "text1 TextView \"Waterloo Station / Tenison Way\"");
                 app.Do("tap lvSuggestions 0");

@@ -399,7 +399,6 @@ namespace BusArrivals.Activities.Fragments
 				if (position == 0)
 				{
 					timeLine.Visibility = ViewStates.Invisible;
-					dotView.Visibility = ViewStates.Invisible;
 				}
 				else
 				{

@@ -148,6 +148,7 @@ namespace BusArrivals.Activities.Fragments
 
 
             var result = await TflArrivals.GetBusRoute(lineId, direction);
+            loading = false;
 
             if (!IsAdded)
                 return;
@@ -170,8 +171,6 @@ namespace BusArrivals.Activities.Fragments
                 Toast.MakeText(Activity, "An error happened", ToastLength.Short).Show();
 
             }
-
-            loading = false;
         }
 
         public void SetMarkers()
@@ -208,6 +207,10 @@ namespace BusArrivals.Activities.Fragments
 
             gglMap.Clear();
 
+            // A variant none of whose stops matched a sequence has nothing to frame or mark.
+            if (stopstoAdd.Count == 0)
+                return;
+
             var latlngBoundsBuilder = new LatLngBounds.Builder();
 
 
@@ -217,9 +220,6 @@ namespace BusArrivals.Activities.Fragments
             }
 
 
-
-            // Build throws when nothing was included, which happens if no stop in the variant
-            // matched a sequence.
             var bounds = latlngBoundsBuilder.Build();
 
             var padding = 0; // offset from edges of the map in pixels
@@ -326,14 +326,15 @@ namespace BusArrivals.Activities.Fragments
             {
                 //google map will complain if the app has no permissions
                 ActivityCompat.RequestPermissions(Activity, new string[] { Manifest.Permission.AccessFineLocation, Manifest.Permission.AccessCoarseLocation }, PERMISSION_REQUEST_LOCATION);
+                SetMarkers();
                 return;
             }
             else
             {
                 googleMap.MyLocationEnabled = true;
             }
-            // Opening camera position. If markers are drawn later, their bounds animation replaces
-            // it.
+            // Opening camera position. The markers drawn next, once the route is fetched, replace it
+            // with their bounds animation.
             var location = new LatLng(51.51085565399692, -0.11149439960718155);
             CameraPosition.Builder builder = CameraPosition.InvokeBuilder();
             builder.Target(location); //set the camera to where you want it to land after the animation finished
@@ -343,6 +344,7 @@ namespace BusArrivals.Activities.Fragments
             //this is the animation
             CameraUpdate cu = CameraUpdateFactory.NewCameraPosition(build);
             googleMap?.AnimateCamera(cu, 1000, null);
+            SetMarkers();
         }
 
         private bool IsRail(string naptan)

@@ -498,6 +498,10 @@ namespace BusArrivals.Activities.Fragments
                         txtDisruption.Text = disruption.Success[0].Description;
                         txtDisruption.Visibility = ViewStates.Visible;
                     }
+                    else if (disruption.IsSuccess)
+                    {
+                        txtDisruption.Visibility = ViewStates.Gone;
+                    }
                 }
 
             }

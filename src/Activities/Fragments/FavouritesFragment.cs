@@ -109,6 +109,7 @@ namespace BusArrivals.Activities.Fragments
 				if (string.IsNullOrWhiteSpace(name) || name.Trim().Length < 2)
 				{
 					Toast.MakeText(LayoutInflater.Context, "The name should be at least 2 characters", ToastLength.Short).Show();
+					mAdapter.UpdateItem(favItem, position);
 					return;
 				}
 

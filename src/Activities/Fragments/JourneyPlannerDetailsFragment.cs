@@ -211,8 +211,9 @@ namespace BusArrivals.Activities.Fragments
 
             this.journeyLegsAdapter.ItemClick += (o, e) =>
             {
-                // e is the leg index; the click does nothing useful until the map is ready.
-                this.ZoomMapToLeg(e);
+                // e is the leg index; the click does nothing until the map is ready.
+                if (this._googleMap != null)
+                    this.ZoomMapToLeg(e);
             };
         }
     }

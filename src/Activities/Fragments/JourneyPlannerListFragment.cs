@@ -116,7 +116,7 @@ namespace BusArrivals.Activities.Fragments
 
                 var res = await BusArrivals.Core.Tfl.TflArrivals.GetJourneyPlanner(startLoc.Latitude, startLoc.Longitude, endLoc.Latitude, endLoc.Longitude, modes);
 
-                // A failed result leaves the list showing whatever it held before.
+                // A failed result leaves the list showing whatever it held before, and says so.
                 if (res.IsSuccess && Activity != null)
                 {
                     Activity.RunOnUiThread(
@@ -126,6 +126,10 @@ namespace BusArrivals.Activities.Fragments
                         // adapters must not change off it.
                         journeysAdapter.SetItems(res.Success.Journeys);
                     });
+                }
+                else if (!res.IsSuccess)
+                {
+                    Activity?.RunOnUiThread(() => Toast.MakeText(Activity, "An error happened", ToastLength.Short).Show());
                 }
             }
             catch (Exception)

@@ -111,14 +111,14 @@ namespace BusArrivals.Activities.Fragments
             {
                 cts = new CancellationTokenSource();
 
-                // DayOfWeek counts Sunday as 0 through Saturday as 6, so 6 - day lands on the
-                // coming Saturday. For example, Wednesday (3) gives AddDays(3), which is Saturday.
-                // On Saturday itself it gives today. The range runs from that date to the day
-                // after it.
-                var currentDayOfWeek = (int)DateTime.Now.DayOfWeek;
-                var sundayDate = DateTime.Now.AddDays(6 - currentDayOfWeek).Date;
+                // Days are counted from Monday (0) to Sunday (6), so 5 - day lands on this week's
+                // Saturday. For example, Wednesday (2) gives AddDays(3), which is Saturday. On
+                // Saturday it gives today and on Sunday yesterday. The range runs from that date
+                // to the Monday after it, so it holds the whole weekend.
+                var currentDayOfWeek = ((int)DateTime.Now.DayOfWeek + 6) % 7;
+                var sundayDate = DateTime.Now.AddDays(5 - currentDayOfWeek).Date;
                 StartDate = sundayDate;
-                EndDate = sundayDate.AddDays(1);
+                EndDate = sundayDate.AddDays(2);
 
                 await FetchItems(cts.Token, StartDate, EndDate);
             }
@@ -190,8 +190,9 @@ namespace BusArrivals.Activities.Fragments
             var result = await TflArrivals.GetLinesStatus(ct, start, end);
 
             // The fragment may have been detached while waiting for the request. Without an
-            // Activity, the Toast and view updates below would fail, so the method stops here.
-            if (Activity is null)
+            // Activity, the Toast and view updates below would fail, so the method stops here. A
+            // fetch cancelled by a newer choice leaves the list and the spinner to that one.
+            if (Activity is null || ct.IsCancellationRequested)
                 return;
 
             if (result.IsSuccess)
@@ -252,9 +253,9 @@ namespace BusArrivals.Activities.Fragments
             public override int GroupCount => keyValues.Count;
 
             /// <summary>
-            /// IDs are only positions, so they stay the same only while the list is unchanged.
+            /// IDs are only positions, which change when the list is rebuilt, so they are not stable.
             /// </summary>
-            public override bool HasStableIds => true;
+            public override bool HasStableIds => false;
 
             public override Java.Lang.Object GetChild(int groupPosition, int childPosition) => null;
 

@@ -168,9 +168,10 @@ namespace BusArrivals.Activities.Fragments
             googleMap.CameraIdle += GglMap_CameraIdle;
             googleMap.InfoWindowClick += GglMap_InfoWindowClick;
 
-            // Default camera target, used when no provider has a last known location.
+            // Default camera target, used until location is granted or when no provider has a
+            // last known location.
             LatLng initPosition = new LatLng(51.51085565399692, -0.11149439960718155);
-            var location = GetBestLocation();
+            var location = locationPermission == Permission.Granted ? GetBestLocation() : null;
             if(location != null)
                 initPosition = new LatLng(location.Latitude, location.Longitude);
 

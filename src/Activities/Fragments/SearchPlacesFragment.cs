@@ -190,7 +190,10 @@ namespace BusArrivals.Activities.Fragments
             }
             catch (Exception e)
             {
-            
+                Activity?.RunOnUiThread(() =>
+                {
+                    progressBar.Visibility = ViewStates.Invisible;
+                });
             }
         }
 

@@ -227,7 +227,8 @@ namespace BusArrivals.Activities.Fragments
                 {
                     progressBar.Visibility = ViewStates.Gone;
                 
-                    // A failed search leaves the suggestion list empty.
+                    // A failed search leaves the suggestion list empty and says so; one cancelled by
+                    // a newer query says nothing.
                     if(res.IsSuccess)
                     {
                         searchResults = res
@@ -237,12 +238,19 @@ namespace BusArrivals.Activities.Fragments
                         autoSuggestAdapter.SetItems(searchResults.Select(x => x.Name));
                         autoSuggestAdapter.NotifyDataSetChanged();
                     }
+                    else if (!(res.Exception is OperationCanceledException))
+                    {
+                        Toast.MakeText(LayoutInflater.Context, "An error happened", ToastLength.Short).Show();
+                    }
                 });
 
             }
             catch (Exception e)
             {
-            
+                Activity?.RunOnUiThread(() =>
+                {
+                    progressBar.Visibility = ViewStates.Gone;
+                });
             }
         }
 
@@ -304,6 +312,13 @@ namespace BusArrivals.Activities.Fragments
             catch (Exception e)
             {
                 System.Console.WriteLine("error");
+                if (Activity == null)
+                {
+                    return;
+                }
+
+                progressBar.Visibility = ViewStates.Gone;
+                Toast.MakeText(Activity, "An error happened", ToastLength.Short).Show();
             }
         }
 

@@ -56,7 +56,7 @@ namespace BusArrivals.Activities.Fragments
             }
 
             // Tube and rail rows show an icon only, so the stop letter set above is cleared. Other
-            // stop types keep whatever Av background the recycled holder last had.
+            // stop types get no background, so a recycled holder's icon does not stay.
             if (item.StopType == "NaptanPublicBusCoachTram")
             {
                 vh.Av.Background = AppCompatResources.GetDrawable(context, Resource.Drawable.busstop);
@@ -70,6 +70,10 @@ namespace BusArrivals.Activities.Fragments
             {
                 vh.Av.Background = AppCompatResources.GetDrawable(context, Resource.Drawable.ic_train_black);
                 vh.AvText.Text = "";
+            }
+            else
+            {
+                vh.Av.Background = null;
             }
 
         }

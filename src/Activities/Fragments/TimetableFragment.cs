@@ -117,7 +117,7 @@ namespace BusArrivals.Activities.Fragments
 		{
 			// Only the first route and first station interval are used. Any null link or an empty
 			// array leaves the tap doing nothing.
-			Interval[] Intervals = timetableResponse?.Timetable?.Routes?[0]?.StationIntervals?[0]?.Intervals;
+			Interval[] Intervals = timetableResponse?.Timetable?.Routes?.FirstOrDefault()?.StationIntervals?.FirstOrDefault()?.Intervals;
 			if (Intervals == null || Intervals.Length == 0)
 				return;
 

@@ -57,4 +57,12 @@ namespace Java.Lang
         {
         }
     }
+
+    /// <summary>Stand-in for java.lang.SecurityException.</summary>
+    public class SecurityException : Exception
+    {
+        public SecurityException(string message) : base(message)
+        {
+        }
+    }
 }

@@ -402,7 +402,7 @@ namespace Android.Locations
         public float Accuracy { get; set; }
     }
 
-    /// <summary>Stand-in for LocationManager: knows the last location the host was told.</summary>
+    /// <summary>Stand-in for LocationManager: knows the last location the host was told, and refuses it, as Android does, until a location permission is granted.</summary>
     public class LocationManager : Java.Lang.Object
     {
         public const string GpsProvider = "gps";
@@ -410,7 +410,14 @@ namespace Android.Locations
 
         public IList<string> GetProviders(bool enabledOnly) => new List<string> { GpsProvider, NetworkProvider };
 
-        public Location GetLastKnownLocation(string provider) => provider == GpsProvider ? global::Android.App.StandIn.LastLocation : null;
+        public Location GetLastKnownLocation(string provider)
+        {
+            if (!global::Android.App.StandIn.Granted.Contains(global::Android.Manifest.Permission.AccessFineLocation) && !global::Android.App.StandIn.Granted.Contains(global::Android.Manifest.Permission.AccessCoarseLocation))
+            {
+                throw new Java.Lang.SecurityException("\"" + provider + "\" location provider requires ACCESS_COARSE_LOCATION or ACCESS_FINE_LOCATION permission.");
+            }
+            return provider == GpsProvider ? global::Android.App.StandIn.LastLocation : null;
+        }
     }
 }
 
