@@ -56,7 +56,11 @@ namespace BusArrivals.Adapters
 
 
             // Walking legs never get the chevron, stop text or toggle; these are set only on the
-            // non-walking branch.
+            // non-walking branch, and a rebound holder drops those of the leg it showed before.
+            vh.Duration.Click -= vh.Toggle;
+            vh.Toggle = null;
+            vh.Stops.Visibility = ViewStates.Gone;
+            vh.Duration.SetCompoundDrawablesRelativeWithIntrinsicBounds(null, null, null, null);
             if (leg.Mode.Name != "walking")
             {
                 vh.Duration.SetCompoundDrawablesRelativeWithIntrinsicBounds(AppCompatResources.GetDrawable(context, Resource.Drawable.ic_chevron_down_black_24dp), null, null, null);
@@ -67,7 +71,7 @@ namespace BusArrivals.Adapters
 
                 // The handler toggles the stop list and flips the chevron between down and up,
                 // keyed off the current visibility of the stop view rather than any stored state.
-                vh.Duration.Click += (o, e) =>
+                vh.Toggle = (o, e) =>
                 {
                     if (vh.Stops.Visibility == ViewStates.Visible)
                     {
@@ -80,6 +84,7 @@ namespace BusArrivals.Adapters
                         vh.Duration.SetCompoundDrawablesRelativeWithIntrinsicBounds(AppCompatResources.GetDrawable(context, Resource.Drawable.ic_chevron_up_black_24dp), null, null, null);
                     }
                 };
+                vh.Duration.Click += vh.Toggle;
             }
         }
 
@@ -162,6 +167,7 @@ namespace BusArrivals.Adapters
             public TextView Stops{ get; private set; }
             public ImageView TransportMode { get; private set; }
             public FrameLayout Timeline { get; private set; }
+            public EventHandler Toggle { get; set; }
 
             public JourneyLegViewHolder(View itemView, Action<int> itemListener) : base(itemView)
             {

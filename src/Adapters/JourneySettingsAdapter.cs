@@ -33,12 +33,15 @@ namespace BusArrivals.Adapters
             vh.CheckBox.Checked = journey.Checked;
 
             // Tapping the row flips the checkbox and writes the new value back to the item, so the
-            // item always holds the state shown on screen.
-            vh.LinearLayout.Click += (o, e) =>
+            // item always holds the state shown on screen. A rebound holder drops the handler of
+            // the item it showed before.
+            vh.LinearLayout.Click -= vh.Toggle;
+            vh.Toggle = (o, e) =>
             {
                 vh.CheckBox.Checked = !vh.CheckBox.Checked;
                 journey.Checked = vh.CheckBox.Checked;
             };
+            vh.LinearLayout.Click += vh.Toggle;
 
             vh.Image.SetImageResource(journey.ImageResourceId);
         }
@@ -50,6 +53,8 @@ namespace BusArrivals.Adapters
             public TextView TextView { get; private set; }
 
             public CheckBox CheckBox { get; private set; }
+
+            public EventHandler Toggle { get; set; }
 
             /// <summary>
             /// The item callback is accepted but not attached; clicks come only from the row

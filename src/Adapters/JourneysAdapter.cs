@@ -164,8 +164,8 @@ namespace BusArrivals.Adapters
         }
 
         /// <summary>
-        /// Shows one badge per line in the TubeMultiLine layout, which holds five fixed slots; more
-        /// than five line ids would index past the ids array and throw.
+        /// Shows one badge per line in the TubeMultiLine layout, which holds five fixed slots; line
+        /// ids past the fifth get no badge.
         /// </summary>
         private View CreateMultiTubeView(List<string> lineIds, bool isDisrupted)
         {
@@ -173,7 +173,7 @@ namespace BusArrivals.Adapters
 
             var view = LayoutInflater.From(context).Inflate(Resource.Layout.TubeMultiLine, null, false);
 
-            for (int i = 0; i < lineIds.Count; i++)
+            for (int i = 0; i < lineIds.Count && i < ids.Length; i++)
             {
                 // A default return of zero means no drawable is mapped; the slot is still made
                 // visible but gets no background.

@@ -23,8 +23,9 @@ namespace BusArrivals.Components
 
 	    public override void SetSelection (int position)
 	    {
+	        bool sameSelected = position == this.SelectedItemPosition;
 	        base.SetSelection (position);
-	        if (position == this.SelectedItemPosition) {
+	        if (sameSelected) {
 
 	            this.OnItemSelectedListener.OnItemSelected (this, this.SelectedView, position, this.SelectedItemId);
 	        }
@@ -32,8 +33,9 @@ namespace BusArrivals.Components
 
 	    public override void  SetSelection(int position, bool animate)
 	    {
+	        bool sameSelected = position == this.SelectedItemPosition;
 	        base.SetSelection(position, animate);
-	        if (position == this.SelectedItemPosition) {
+	        if (sameSelected) {
 
 	            this.OnItemSelectedListener.OnItemSelected (this, this.SelectedView, position, this.SelectedItemId);
 	        }

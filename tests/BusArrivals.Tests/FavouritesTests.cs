@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Android.Support.V7.Widget;
 using Android.Support.V7.Widget.Helper;
@@ -75,6 +76,12 @@ namespace BusArrivals.Tests
                 Assert.Contains("title: Nearby Places", app.Do("tap buttonnearby"));
                 app.Do("back");
                 Assert.Contains("title: Search Places", app.Do("tap buttonsearch"));
+
+                var file = Path.Combine(app.DataDir, "files", "favourites");
+                File.WriteAllText(file, "[{\"NaptanId\":\"490000128K\"");
+                app.Restart();
+                FavouritesManager.RemoveFavorite("490000128K");
+                Assert.Equal("[{\"NaptanId\":\"490000128K\"", File.ReadAllText(file + ".bak"));
             }
         }
 

@@ -1,6 +1,13 @@
+using System.Collections.Generic;
 using System.Linq;
+using Android.Support.V7.Widget;
+using Android.Views;
+using Android.Widget;
 using BusArrivals.Activities.Fragments;
+using BusArrivals.Adapters;
 using BusArrivals.Core.Tfl;
+using BusArrivals.Core.Tfl.Api.JourneyPlanner;
+using Newtonsoft.Json;
 using Xunit;
 
 namespace BusArrivals.Tests
@@ -95,6 +102,46 @@ namespace BusArrivals.Tests
                 Assert.All(journeys, j => Assert.Equal("walking", j.Legs[0].Mode.Id));
                 if (rides == "")
                     Assert.Single(Assert.Single(journeys).Legs);
+            }
+        }
+
+        static string Leg(string mode) =>
+            "{'departureTime':'2026-01-07T12:00:00','mode':{'id':'" + mode + "','name':'" + mode + "'},'instruction':{'summary':'" + mode + "'},'departurePoint':{'commonName':'A'},'path':{'stopPoints':[{'name':'B'}]}}";
+
+        /// <summary>A holder bound again, as a scrolled list rebinds it, keeps only its last row's toggle and state.</summary>
+        [Fact]
+        public void ReboundRowsToggleOnceAndKeepNothingOfTheirLastRow()
+        {
+            using (new AppSession())
+            {
+                var list = new RecyclerView(Android.App.Application.Context);
+                var settings = new JourneySettingsAdapter();
+                var modes = new List<JourneySettingsItem> { new JourneySettingsItem { Name = "Bus" }, new JourneySettingsItem { Name = "Tube" } };
+                settings.SetItems(modes);
+                var row = settings.OnCreateViewHolder(list, 0);
+                settings.OnBindViewHolder(row, 0);
+                settings.OnBindViewHolder(row, 1);
+                row.ItemView.FindViewById<LinearLayout>(Resource.Id.journey_settings_item).PerformClick();
+                Assert.Equal(new[] { false, true }, modes.Select(x => x.Checked));
+
+                var legs = new JourneyLegsAdapter();
+                legs.SetItems(JsonConvert.DeserializeObject<List<Leg>>("[" + Leg("bus") + "," + Leg("tube") + "," + Leg("walking") + "]"));
+                var leg = legs.OnCreateViewHolder(list, 0);
+                var duration = leg.ItemView.FindViewById<TextView>(Resource.Id.leg_duration);
+                var stops = leg.ItemView.FindViewById<TextView>(Resource.Id.leg_stops);
+                legs.OnBindViewHolder(leg, 0);
+                legs.OnBindViewHolder(leg, 1);
+                duration.PerformClick();
+                Assert.Equal(ViewStates.Visible, stops.Visibility);
+                legs.OnBindViewHolder(leg, 2);
+                duration.PerformClick();
+                Assert.Equal(ViewStates.Gone, stops.Visibility);
+
+                var journeys = new JourneysAdapter();
+                list.SetAdapter(journeys);
+                var lines = string.Join(",", new[] { "bakerloo", "central", "district", "jubilee", "northern", "victoria" }.Select(x => "{'lineIdentifier':{'id':'" + x + "'}}"));
+                journeys.SetItems(JsonConvert.DeserializeObject<List<Journey>>("[{'legs':[{'mode':{'id':'tube'},'routeOptions':[" + lines + "]}]}]"));
+                Assert.Equal(1, list.ChildCount);
             }
         }
 

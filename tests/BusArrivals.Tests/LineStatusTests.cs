@@ -1,4 +1,7 @@
 using System;
+using System.Collections.Generic;
+using Android.Widget;
+using BusArrivals.Components;
 using BusArrivals.Core.Tfl;
 using Xunit;
 
@@ -56,6 +59,18 @@ namespace BusArrivals.Tests
                 Assert.Contains("Pimlico Underground Station", Until(app, "Pimlico"));
                 Assert.Contains("title: Status", app.Do("back"));
             }
+        }
+
+        [Fact]
+        public void DateSpinnerReportsAChangeOnceAndAReselectionToo()
+        {
+            var spinner = new NdSpinner(new Android.App.Application());
+            var selected = new List<int>();
+            spinner.ItemSelected += (o, e) => selected.Add(e.Position);
+            spinner.Adapter = new ArrayAdapter<string>(spinner.Context, Android.Resource.Layout.SimpleSpinnerDropDownItem, new[] { "Now", "Weekend", "Date" });
+            spinner.SetSelection(2);
+            spinner.SetSelection(2);
+            Assert.Equal(new[] { 2, 2 }, selected);
         }
 
         [Theory]

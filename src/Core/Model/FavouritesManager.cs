@@ -23,7 +23,7 @@ namespace BusArrivals.Core.Model
 
         /// <summary>
         /// Returns the shared set itself, not a copy. A missing or unreadable file gives an empty
-        /// set.
+        /// set; an unreadable one is first copied to favourites.bak.
         /// </summary>
         public static HashSet<string> GetFavIds()
         {
@@ -62,7 +62,11 @@ namespace BusArrivals.Core.Model
                             cachedFavorites = items.Select(x => x).ToList();
 
                             return items;
-                        } catch(Exception) { }
+                        } catch(Exception) {
+                            // An unreadable file is kept aside, so the next save does not lose
+                            // the favourites it holds.
+                            File.Copy (path, path + ".bak", true);
+                        }
                     }
                 }
 

@@ -168,12 +168,14 @@ namespace BusArrivals.Core.Search
 
         private static void ReadJoinedIndexesBytes()
         {
-            // Only the first million bytes are read, capping the index at 500,000 entries, and a
-            // single Read call may return fewer bytes than the file holds.
-            var buffer = new byte[1000000];
+            // The whole file is copied out, since a single Read call may return fewer bytes than
+            // the file holds.
             using (var stream = _asset.Open("indices_bytes.txt"))
+            using (var memory = new MemoryStream())
             {
-                var r = stream.Read(buffer, 0, buffer.Length);
+                stream.CopyTo(memory);
+                var buffer = memory.ToArray();
+                var r = buffer.Length;
                 JoinnedIndexes = new int[r / 2];
                 for (int i = 0; i < r; i += 2)
                 {
