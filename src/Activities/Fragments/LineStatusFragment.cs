@@ -190,10 +190,18 @@ namespace BusArrivals.Activities.Fragments
             var result = await TflArrivals.GetLinesStatus(ct, start, end);
 
             // The fragment may have been detached while waiting for the request. Without an
-            // Activity, the Toast and view updates below would fail, so the method stops here. A
-            // fetch cancelled by a newer choice leaves the list and the spinner to that one.
-            if (Activity is null || ct.IsCancellationRequested)
+            // Activity, the Toast and view updates below would fail, so the method stops here.
+            if (Activity is null)
                 return;
+
+            // A fetch cancelled by a newer choice leaves the list and the spinner to that one; when
+            // none has started yet (the date dialog is open), the spinner stops here.
+            if (ct.IsCancellationRequested)
+            {
+                if (ct == cts.Token)
+                    swipeRefreshLayout.Refreshing = false;
+                return;
+            }
 
             if (result.IsSuccess)
             {
