@@ -8,7 +8,7 @@ using Xunit;
 
 namespace BusArrivals.Tests
 {
-    /// <summary>Rail station boards and rail services (live departure board, PLAN.md jobs 5, 6 and 9).</summary>
+    /// <summary>Rail station boards and rail services (live departure board).</summary>
     public class RailTests
     {
         const string Vauxhall = "London Waterloo|Vauxhall|Clapham Junction|Wimbledon";
