@@ -13,7 +13,7 @@ namespace BusArrivals.Infrastructure
         /// characters turned into one dash, so "N5" gives "n5" and "Hammersmith &amp; City" gives
         /// "hammersmith-city".
         /// </summary>
-        public static string LineIdToLineName(string lineName)
+        public static string LineNameToLineId(string lineName)
         {
             return Regex.Replace(lineName.ToLowerInvariant(), "[^a-z0-9]+", "-").Trim('-');
         }

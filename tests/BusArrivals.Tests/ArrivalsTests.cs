@@ -184,7 +184,7 @@ namespace BusArrivals.Tests
         [InlineData("London Overground", "london-overground")]
         public void Utilities_LineIdFromName(string name, string id)
         {
-            Assert.Equal(id, Utilities.LineIdToLineName(name));
+            Assert.Equal(id, Utilities.LineNameToLineId(name));
         }
 
         [Fact]

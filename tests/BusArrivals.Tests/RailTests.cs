@@ -11,7 +11,7 @@ namespace BusArrivals.Tests
     /// <summary>Rail station boards and rail services (live departure board).</summary>
     public class RailTests
     {
-        const string Vauxhall = "London Waterloo|Vauxhall|Clapham Junction|Wimbledon";
+        const string WaterlooToWimbledon = "London Waterloo|Vauxhall|Clapham Junction|Wimbledon";
 
         /// <summary>Lets time pass until the screen shows the text (network answers come off the UI loop).</summary>
         static string WaitFor(AppSession app, string text, bool gone = false, string shown = null)
@@ -63,7 +63,7 @@ namespace BusArrivals.Tests
                 screen = WaitFor(app, "TextView_Name TextView \"Wimbledon\"");
                 Assert.Contains("title: South Western Railway", screen);
                 Assert.Contains("TextView_Info TextView \" Towards: Wimbledon\"", screen);
-                Assert.Equal(Vauxhall, string.Join("|", screen.Split('\n').Where(l => l.Contains("TextView_Name")).Select(l => l.Split('"')[1])));
+                Assert.Equal(WaterlooToWimbledon, string.Join("|", screen.Split('\n').Where(l => l.Contains("TextView_Name")).Select(l => l.Split('"')[1])));
                 // Waterloo is behind the train (grey), Vauxhall is where it is asked about (black).
                 Assert.Matches("BottomTimeLine View bg=#ff888888[^\\[]*\"London Waterloo\"[^\\[]*\\[1\\][^\\[]*BottomTimeLine View bg=#ff000000", screen);
 
@@ -168,9 +168,9 @@ namespace BusArrivals.Tests
         /// stops, in calling order.
         /// </summary>
         [Theory]
-        [InlineData("VXH", "WIM", Vauxhall, 1)]
-        [InlineData("WAT", "WIM", Vauxhall, 0)]
-        [InlineData("WIM", "WIM", Vauxhall, 3)]
+        [InlineData("VXH", "WIM", WaterlooToWimbledon, 1)]
+        [InlineData("WAT", "WIM", WaterlooToWimbledon, 0)]
+        [InlineData("WIM", "WIM", WaterlooToWimbledon, 3)]
         [InlineData("CLJ", "VIC", "Clapham Junction|London Victoria", 0)]
         public async Task ServiceDetailsListCallingPoints(string crs, string destination, string names, int previous)
         {

@@ -227,7 +227,7 @@ namespace BusArrivals.Activities.Fragments
 
 		private void ListView_ItemClick(object sender, AdapterView.ItemClickEventArgs e)
 		{
-			string icsId = null;
+			string railCrs = null;
 			string stationName = null;
 			string naptanId = null;
 			string platformName = null;
@@ -243,7 +243,7 @@ namespace BusArrivals.Activities.Fragments
 			}
 			else
 			{
-				icsId = this.predictionDarwinItems[(int)e.Id].Crs;
+				railCrs = this.predictionDarwinItems[(int)e.Id].Crs;
 				stationName = this.predictionDarwinItems[(int)e.Id].Name;
 			}
 
@@ -252,7 +252,7 @@ namespace BusArrivals.Activities.Fragments
 			var transaction = this.ParentFragment != null ? this.ParentFragment.FragmentManager.BeginTransaction() : this.FragmentManager.BeginTransaction();
 			
 			var fragment = new BusStopPredictionsFragment();
-			fragment.SetArguments(naptanId, stationName, platformName, icsId);
+			fragment.SetArguments(naptanId, stationName, platformName, railCrs);
 			transaction.Replace((this.ParentFragment ?? this).Id, fragment);
 			transaction.AddToBackStack(null);
 			

@@ -474,7 +474,7 @@ namespace BusArrivals.Activities.Fragments
                     List<string> linesAtStop = stopPoint?.GetLineNames()?.Where(x => !distincsLines.Contains(x))?.ToList();
                     if (linesAtStop != null && linesAtStop.Any())
                     {
-                        _arrivingLines.AddRange(linesAtStop.Select(x => new ArrivingLine { LineName = x, LineId = Infrastructure.Utilities.LineIdToLineName(x), Count = 0 }));
+                        _arrivingLines.AddRange(linesAtStop.Select(x => new ArrivingLine { LineName = x, LineId = Infrastructure.Utilities.LineNameToLineId(x), Count = 0 }));
                     }
                 }
 
@@ -564,8 +564,8 @@ namespace BusArrivals.Activities.Fragments
                     string txt = arrivingLine.LineName + arrivingLine.Count.ToString();
                     SpannableStringBuilder text = new SpannableStringBuilder(txt);
 
-                    Android.Text.Style.RelativeSizeSpan biggerText = new Android.Text.Style.RelativeSizeSpan(0.7f);
-                    text.SetSpan(biggerText, txt.Length - lenth, txt.Length, SpanTypes.ExclusiveExclusive);
+                    Android.Text.Style.RelativeSizeSpan smallerText = new Android.Text.Style.RelativeSizeSpan(0.7f);
+                    text.SetSpan(smallerText, txt.Length - lenth, txt.Length, SpanTypes.ExclusiveExclusive);
                     text.SetSpan(new Android.Text.Style.SubscriptSpan(), txt.Length - lenth, txt.Length, SpanTypes.ExclusiveExclusive);
                     text.SetSpan(new Android.Text.Style.ForegroundColorSpan(Color.LightGray), txt.Length - lenth, txt.Length, SpanTypes.ExclusiveExclusive);
                     checkbox.TextFormatted = text;
@@ -613,7 +613,7 @@ namespace BusArrivals.Activities.Fragments
                 .SetMessage("It seems there are no arrivals for the line " + lineName + " in next 30 minutes. Do you want to view the route of this line?")
                 .SetPositiveButton("View Route", (obj, ev) =>
                 {
-                    string lineId = Utilities.LineIdToLineName(lineName);
+                    string lineId = Utilities.LineNameToLineId(lineName);
                     BusLineFragment newFrag = BusLineFragment.NewIstance(new LineBundle
                     {
                         Direction = "all",

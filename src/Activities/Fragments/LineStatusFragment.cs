@@ -85,13 +85,13 @@ namespace BusArrivals.Activities.Fragments
 
         private async void SpinnerStatusDate_ItemSelected(object sender, AdapterView.ItemSelectedEventArgs e)
         {
-            var dif = lastTimeSelected;
+            var previousTimeSelected = lastTimeSelected;
             lastTimeSelected = DateTime.Now;
 
             // Spinner selection events that come within 500 ms of the previous one are dropped.
             // lastTimeSelected starts one day in the past, so the first selection always gets
             // through. Any event that changes the selection is also dropped if it comes too soon.
-            if ((lastTimeSelected - dif).TotalMilliseconds < 500.0)
+            if ((lastTimeSelected - previousTimeSelected).TotalMilliseconds < 500.0)
                 return;
 
             if (cts != null)
@@ -116,9 +116,9 @@ namespace BusArrivals.Activities.Fragments
                 // Saturday it gives today and on Sunday yesterday. The range runs from that date
                 // to the Monday after it, so it holds the whole weekend.
                 var currentDayOfWeek = ((int)DateTime.Now.DayOfWeek + 6) % 7;
-                var sundayDate = DateTime.Now.AddDays(5 - currentDayOfWeek).Date;
-                StartDate = sundayDate;
-                EndDate = sundayDate.AddDays(2);
+                var saturdayDate = DateTime.Now.AddDays(5 - currentDayOfWeek).Date;
+                StartDate = saturdayDate;
+                EndDate = saturdayDate.AddDays(2);
 
                 await FetchItems(cts.Token, StartDate, EndDate);
             }

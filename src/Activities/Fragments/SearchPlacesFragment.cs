@@ -257,9 +257,9 @@ namespace BusArrivals.Activities.Fragments
             int smallSubLength = sub.Length;
             string foo = text + sub;
             var sb = new SpannableStringBuilder(foo);
-            var redSpan = new RelativeSizeSpan(0.7f);
+            var smallSpan = new RelativeSizeSpan(0.7f);
             // Spans cover only the last sub.Length characters, so an empty count gets no styling.
-            sb.SetSpan(redSpan, foo.Length - smallSubLength, foo.Length, SpanTypes.ExclusiveExclusive);
+            sb.SetSpan(smallSpan, foo.Length - smallSubLength, foo.Length, SpanTypes.ExclusiveExclusive);
             sb.SetSpan(new SubscriptSpan(), foo.Length - smallSubLength, foo.Length, SpanTypes.ExclusiveExclusive);
             sb.SetSpan(new ForegroundColorSpan(Color.LightGray), foo.Length - smallSubLength, foo.Length, SpanTypes.ExclusiveExclusive);
             checkBox.TextFormatted = sb;
