@@ -286,8 +286,8 @@ namespace AndroidHost
                         {
                             return av.PerformItemClick(row) ? null : "row " + row + " does nothing";
                         }
-                        var t2 = Find(activity, dialog, inner, av.Rows[row]);
-                        return t2 == null ? "no " + inner + " in row " + row : Click(t2);
+                        var rowTarget = Find(activity, dialog, inner, av.Rows[row]);
+                        return rowTarget == null ? "no " + inner + " in row " + row : Click(rowTarget);
                 }
             }
             if (dialog != null && dialog.StandInPress(rest))

@@ -316,13 +316,13 @@ namespace BusArrivals.Activities.Fragments
             googleMap.SetInfoWindowAdapter(customInfoWindow);
             const int PERMISSION_REQUEST_LOCATION = 123;
 
-            var x = ContextCompat.CheckSelfPermission(Activity, Manifest.Permission.AccessFineLocation);
-            var y = ContextCompat.CheckSelfPermission(Activity, Manifest.Permission.AccessCoarseLocation);
+            var fineLocationPermission = ContextCompat.CheckSelfPermission(Activity, Manifest.Permission.AccessFineLocation);
+            var coarseLocationPermission = ContextCompat.CheckSelfPermission(Activity, Manifest.Permission.AccessCoarseLocation);
 
             // The map only gets my-location when at least one location permission is granted. If
             // both are missing it asks for them and skips the opening camera move. Nothing
             // re-enables location after the grant.
-            if (x != Permission.Granted && y != Permission.Granted)
+            if (fineLocationPermission != Permission.Granted && coarseLocationPermission != Permission.Granted)
             {
                 //google map will complain if the app has no permissions
                 ActivityCompat.RequestPermissions(Activity, new string[] { Manifest.Permission.AccessFineLocation, Manifest.Permission.AccessCoarseLocation }, PERMISSION_REQUEST_LOCATION);

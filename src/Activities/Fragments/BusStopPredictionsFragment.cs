@@ -374,7 +374,7 @@ namespace BusArrivals.Activities.Fragments
                 // The stop lookup is started here but awaited later, so it runs alongside the
                 // arrivals request. The rail branch and the line merge further down both await
                 // this same task.
-                var b = GetStopPointInfoAsync();
+                var stopPointTask = GetStopPointInfoAsync();
 
                 StoreCheckedTags();
 
@@ -387,7 +387,7 @@ namespace BusArrivals.Activities.Fragments
                 {
                     if (string.IsNullOrEmpty(_railCrs))
                     {
-                        var station = await b;
+                        var station = await stopPointTask;
                         _railCrs = station?.Crs;
 
                         if (string.IsNullOrEmpty(_railCrs))
@@ -469,7 +469,7 @@ namespace BusArrivals.Activities.Fragments
                     // Lines served by the stop that have no current predictions are added with
                     // Count 0. SetChecked renders these greyed out, and tapping one offers the
                     // line's route instead of filtering.
-                    var stopPoint = await b;
+                    var stopPoint = await stopPointTask;
                     var distincsLines = predictionsList.GroupBy(x => x.LineName).Select(x => x.Key).ToList();
                     List<string> linesAtStop = stopPoint?.GetLineNames()?.Where(x => !distincsLines.Contains(x))?.ToList();
                     if (linesAtStop != null && linesAtStop.Any())

@@ -255,13 +255,13 @@ namespace BusArrivals.Activities.Fragments
         private void SetCheckboxText(CheckBox checkBox, string text, string sub)
         {
             int smallSubLength = sub.Length;
-            string foo = text + sub;
-            var sb = new SpannableStringBuilder(foo);
+            string fullText = text + sub;
+            var sb = new SpannableStringBuilder(fullText);
             var smallSpan = new RelativeSizeSpan(0.7f);
             // Spans cover only the last sub.Length characters, so an empty count gets no styling.
-            sb.SetSpan(smallSpan, foo.Length - smallSubLength, foo.Length, SpanTypes.ExclusiveExclusive);
-            sb.SetSpan(new SubscriptSpan(), foo.Length - smallSubLength, foo.Length, SpanTypes.ExclusiveExclusive);
-            sb.SetSpan(new ForegroundColorSpan(Color.LightGray), foo.Length - smallSubLength, foo.Length, SpanTypes.ExclusiveExclusive);
+            sb.SetSpan(smallSpan, fullText.Length - smallSubLength, fullText.Length, SpanTypes.ExclusiveExclusive);
+            sb.SetSpan(new SubscriptSpan(), fullText.Length - smallSubLength, fullText.Length, SpanTypes.ExclusiveExclusive);
+            sb.SetSpan(new ForegroundColorSpan(Color.LightGray), fullText.Length - smallSubLength, fullText.Length, SpanTypes.ExclusiveExclusive);
             checkBox.TextFormatted = sb;
         }
 
