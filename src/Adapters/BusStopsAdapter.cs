@@ -24,8 +24,7 @@ namespace BusArrivals.Adapters
 
             View itemView = LayoutInflater.From(parent.Context).Inflate(Resource.Layout.StopItem, parent, false);
 
-            var vh = new StopsViewHolder(itemView, OnItemClick, OnItemImageClick);
-            return vh;
+            return new StopsViewHolder(itemView, OnItemClick, OnItemImageClick);
         }
 
         public override void OnBindViewHolder(RecyclerView.ViewHolder holder, int position)

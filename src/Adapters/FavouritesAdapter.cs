@@ -28,8 +28,7 @@ namespace BusArrivals.Adapters
             View itemView = LayoutInflater.From(parent.Context).
                         Inflate(Resource.Layout.FavouritesItem, parent, false);
 
-            var vh = new FavouritesViewHolder(itemView, OnItemClick, OnItemImageClick);
-            return vh;
+            return new FavouritesViewHolder(itemView, OnItemClick, OnItemImageClick);
         }
 
         public override void OnBindViewHolder(RecyclerView.ViewHolder holder, int position)

@@ -19,8 +19,7 @@ namespace BusArrivals.Adapters
             View itemView = LayoutInflater.From(parent.Context).
                         Inflate(Resource.Layout.HistoryPlacesItem, parent, false);
 
-            var vh = new HistoryPlacesViewHolder(itemView, OnItemClick, OnItemImageClick);
-            return vh;
+            return new HistoryPlacesViewHolder(itemView, OnItemClick, OnItemImageClick);
         }
 
         public override void OnBindViewHolder(RecyclerView.ViewHolder holder, int position)

@@ -33,8 +33,7 @@ namespace BusArrivals.Adapters
             View itemView = LayoutInflater.From(parent.Context).
                         Inflate(Resource.Layout.JourneyLegItem, parent, false);
 
-            var vh = new JourneyLegViewHolder(itemView, OnItemClick);
-            return vh;
+            return new JourneyLegViewHolder(itemView, OnItemClick);
         }
 
         public override void OnBindViewHolder(RecyclerView.ViewHolder holder, int position)

@@ -19,8 +19,7 @@ namespace BusArrivals.Adapters
             View itemView = LayoutInflater.From (parent.Context).
                         Inflate (Resource.Layout.JourneySettingsItem, parent, false);
 
-            var vh = new JourneySettingsViewHolder(itemView, OnItemClick);
-            return vh;  
+            return new JourneySettingsViewHolder(itemView, OnItemClick);
         }
  
         public override void OnBindViewHolder(RecyclerView.ViewHolder holder, int position)

@@ -61,8 +61,7 @@ namespace BusArrivals.Adapters
 
             //Setup your layout here
             View itemView = LayoutInflater.From(parent.Context).Inflate(Resource.Layout.JourneyItem, parent, false);
-            JourneyViewHolder vh = new JourneyViewHolder(itemView, OnItemClick);
-            return vh;
+            return new JourneyViewHolder(itemView, OnItemClick);
         }
 
         public override void OnBindViewHolder(RecyclerView.ViewHolder holder, int position)

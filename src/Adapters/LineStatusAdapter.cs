@@ -30,16 +30,14 @@ namespace BusArrivals.Adapters
                 View itemView = LayoutInflater.From(parent.Context).
                         Inflate(Resource.Layout.LineStatusItem, parent, false);
 
-                var vh = new ItemViewHolder(itemView, OnItemClick, OnItemImageClick);
-                return vh;
+                return new ItemViewHolder(itemView, OnItemClick, OnItemImageClick);
             }
             else
             {
                 View itemView = LayoutInflater.From(parent.Context).
                         Inflate(Resource.Layout.LineStatusGroup, parent, false);
 
-                var vh = new GroupViewHolder(itemView);
-                return vh;
+                return new GroupViewHolder(itemView);
             }
         }
 

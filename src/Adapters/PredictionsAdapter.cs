@@ -42,8 +42,7 @@ namespace BusArrivals.Adapters
 
             //Setup your layout here
             View itemView = LayoutInflater.From(parent.Context).Inflate(Resource.Layout.predictionitem, parent, false);
-            StopsViewHolder vh = new StopsViewHolder(itemView, OnItemClick);
-            return vh;
+            return new StopsViewHolder(itemView, OnItemClick);
         }
 
         public override void OnBindViewHolder(RecyclerView.ViewHolder holder, int position)

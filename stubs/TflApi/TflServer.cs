@@ -465,7 +465,7 @@ namespace TflApi
                 legs.Add(Leg(t.At(bi), t.At(bj), Place(a.Name, a.Lat, a.Lon), Place(b.Name, b.Lat, b.Lon), line.Mode,
                     Label(line) + " to " + b.Name, Label(line) + " towards " + Short(r.Destination.Name),
                     LineString(rideStops, false),
-                    rideStops.Skip(1).Select(x => (object)new { id = x.Id, name = x.Name }),
+                    rideStops.Skip(1).Select(x => new { id = x.Id, name = x.Name }),
                     new object[] { new { name = line.Name, lineIdentifier = Identifier(line) } },
                     rideMetres, Data.StatusesOf(line, now, now).Any(x => x.Item1.Severity < 10)));
                 if (WalkMinutes(TflData.Distance(b.Lat, b.Lon, to[0], to[1])) > 0)

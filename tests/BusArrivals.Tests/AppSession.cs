@@ -49,7 +49,7 @@ namespace BusArrivals.Tests
 
         public AppSession(string dataDir = null, bool keepFavourites = false)
         {
-            var servers = Servers.Value;
+            _ = Servers.Value;
             DataDir = dataDir ?? Path.Combine(Path.GetTempPath(), "busarrivals-test-" + Guid.NewGuid().ToString("N"));
             UseFavouritesFile(Path.Combine(DataDir, "files", "favourites"), keepFavourites);
             _host = new Host(Path.Combine(AppContext.BaseDirectory, "BusArrivals.dll"), DataDir);

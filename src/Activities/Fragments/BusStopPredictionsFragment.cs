@@ -394,8 +394,7 @@ namespace BusArrivals.Activities.Fragments
                         {
                             try
                             {
-                                var crs = await Searcher.GetCrsFromNaptan(_naptam, Activity.Assets);
-                                _railCrs = crs;
+                                _railCrs = await Searcher.GetCrsFromNaptan(_naptam, Activity.Assets);
                             }
                             catch { }
                         }

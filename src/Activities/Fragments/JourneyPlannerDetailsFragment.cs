@@ -130,7 +130,7 @@ namespace BusArrivals.Activities.Fragments
                 }
 
                 var polyline = _googleMap.AddPolyline(lineOption);
-                polyline.JointType = (int)JointType.Round;
+                polyline.JointType = JointType.Round;
                 polyline.EndCap = new ButtCap();
 
                 // Walking legs are dotted to set them apart from vehicle legs.

@@ -269,9 +269,7 @@ namespace BusArrivals.Activities.Fragments
         {
             var item = mAdapter.Items[e];
 
-            var sp = item;
-
-            Core.Model.FavouritesManager.AddCachedStopPoint(sp);
+            Core.Model.FavouritesManager.AddCachedStopPoint(item);
 
             // The flag is set on the adapter item and the row is refreshed so the icon changes
             // without a new search.

@@ -25,8 +25,7 @@ namespace BusArrivals.Activities.Fragments
             context = parent.Context;
             View itemView = LayoutInflater.From(parent.Context).Inflate(Resource.Layout.row_stoppoints, parent, false);
 
-            var vh = new StopsViewHolder(itemView, OnItemClick, OnItemImageClick);
-            return vh;
+            return new StopsViewHolder(itemView, OnItemClick, OnItemImageClick);
         }
 
 

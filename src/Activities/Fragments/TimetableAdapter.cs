@@ -20,14 +20,12 @@ namespace BusArrivals.Activities.Fragments
 			if (viewType == SUB_ITEM_TYPE)
 			{
 				var view = LayoutInflater.From(parent.Context).Inflate(Resource.Layout.timetable_item, parent, false);
-				SubItemViewHolder vh = new SubItemViewHolder(view, OnItemClick);
-				return vh;
+				return new SubItemViewHolder(view, OnItemClick);
 			}
 			else if (viewType == HEADER_TYPE)
 			{
 				var view = LayoutInflater.From(parent.Context).Inflate(Resource.Layout.group_timetable_item, parent, false);
-				HeaderViewHolder HeaderViewHolder = new HeaderViewHolder(view);
-				return HeaderViewHolder;
+				return new HeaderViewHolder(view);
 			}
 
 			// Unreachable for the two types GetItemViewType returns. Adding a new type needs a

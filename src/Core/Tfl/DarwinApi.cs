@@ -107,7 +107,7 @@ namespace BusArrivals.Core.Tfl
         /// </summary>
         private static DarwinStopPredictionItem TrainServiceToViewModel(ServiceItemWithCallingPoints1 srv)
         {
-            var darwinStopPredictionItem = new DarwinStopPredictionItem
+            return new DarwinStopPredictionItem
             {
                 AdhocAlerts = srv.adhocAlerts,
                 CancelReason = srv.cancelReason,
@@ -144,8 +144,6 @@ namespace BusArrivals.Core.Tfl
                     }
                     : null
             };
-
-            return darwinStopPredictionItem;
         }
 
 
