@@ -23,7 +23,7 @@ namespace BusArrivals.Components
 
         public static void AppLaunched(Context mContext) {
 
-	        ISharedPreferences prefs = mContext.GetSharedPreferences("apprater", 0);
+	        ISharedPreferences prefs = mContext.GetSharedPreferences("apprater", FileCreationMode.Private);
 	        // Either button that sets this flag stops all further counting.
 	        if (prefs.GetBoolean(DONT_SHOW_AGAIN, false)) { 
 	            return ;

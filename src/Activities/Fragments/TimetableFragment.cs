@@ -139,7 +139,7 @@ namespace BusArrivals.Activities.Fragments
 			popDialog.SetView(container);
 			var recyclerView = container.FindViewById<RecyclerView>(Resource.Id.recyclerView);
 
-			DividerItemDecoration dividerItemDecoration = new DividerItemDecoration(recyclerView.Context, 1);
+			DividerItemDecoration dividerItemDecoration = new DividerItemDecoration(recyclerView.Context, DividerItemDecoration.Vertical);
 			recyclerView.AddItemDecoration(dividerItemDecoration);
 			recyclerView.SetLayoutManager(new LinearLayoutManager(Activity));
 

@@ -211,7 +211,7 @@ namespace Android.Gms.Maps.Model
     {
         internal List<LatLng> Points { get; } = new List<LatLng>();
 
-        internal int Color { get; private set; } = unchecked((int)0xff000000);
+        internal int Color { get; private set; } = Android.Graphics.Color.Black;
 
         internal float Width { get; private set; } = 10;
 
